@@ -159,6 +159,9 @@ namespace FluxRevision
                 if (arrayPunti[i].value > maximumValue)
                     maximumValue = arrayPunti[i].value;
             }
+            // A value range set before any zoom rectangle keeps the whole time range.
+            customScaleMin_X = arrayPunti[0].time;
+            customScaleMax_X = arrayPunti[arrayPunti.Length - 1].time;
             fullScaleV = sensor.fs;
             lowScaleV = 0;
            
