@@ -345,7 +345,7 @@ namespace FluxRevision
             {  // CUSTOM 
                 // Custom area is read in cm² and divided by 10000 to get m², like the fixed types
                 // above; custom volume is used as read.
-                ackArea = XmlHandler.chamber_area / 10000;
+                ackArea = XmlHandler.chamber_area / 10000.0;
                 ackVolume = XmlHandler.chamber_volume;
             }
 			// Factor = 86400 * P / (83145.1 * (T + 273.15)) * (V / 1e6) / A. For type A at 1013
