@@ -104,6 +104,7 @@ namespace FluxRevision
                                 while (FluxManagerParser.ParseRecordV2(line_read, sensor.samples))
                                     line_read = fr.ReadLine();
                                 sensors.Add(sensor);
+                                measure.numSamples = sensor.samples.Length;
                             }
                         }
                         else
@@ -202,8 +203,8 @@ namespace FluxRevision
 
                 fr.Close();
 
-                // numSamples comes only from the SAMPLES# header line, so version 2 files, which
-                // lack that line, always return null here.
+                // numSamples comes from the SAMPLES# header line, or for version 2 from the SAMPLES=
+                // line of the tracked sensors.
                 if (measure.numSamples < 3) //sicuramente un file corrotto
                     return null;
 

@@ -131,6 +131,9 @@ namespace FluxRevision
                                 }
                             }
                         }
+                        // Version 2 records follow the SR= line at once.
+                        if (fileVersion == FILE_VERSION.VERSIONE_2)
+                            yy = iii + 4;
                         for (int i = 2; i < iii; i++) {
                             post.Add(prev[i]);
                         }
@@ -148,9 +151,8 @@ namespace FluxRevision
                             post.Add("FLUX (" + sensor.unit + "/sec):\t" + sensor.slope.ToString("0.000E+00"));
                             post.Add("FLUX (moles/m^2/day):\t" + sensor.flux.ToString("0.000E+00"));
                             post.Add("R^2:\t" + sensor.errq.ToString("0.000"));
+                            post.Add("");
                         }
-
-                        post.Add("");
 
                         for (int i = yy; i < prev.Count; i++) {
                             post.Add(prev[i]);
