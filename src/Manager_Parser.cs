@@ -164,22 +164,23 @@ namespace FluxRevision
                             measure.sensors[i].samples = temf;
 
                             // When leonardo is set, each interior sample is replaced by the median
-                            // of itself and its two neighbours. The loop reads entries already
-                            // smoothed, so each window mixes new and old values. Example: values
-                            // 1, 9, 2, 8 become 1, 2, 8, 8. The first and last samples stay as
-                            // they were, and only series longer than 3 are smoothed.
+                            // of itself and its two neighbours. Each window is taken from the raw
+                            // values, so values 1, 9, 2, 8 become 1, 2, 8, 8. The first and last
+                            // samples stay as they were, and only series longer than 3 are smoothed.
                             if (leonardo)
                             {
                                 if (temf.Length > 3)
                                 {
+                                    double previous = temf[0].value;
                                     for (int j = 2; j < temf.Length; j++)
                                     {
                                         double[] arr = new double[3]
                                         {
-                                            temf[j - 2].value,
+                                            previous,
                                             temf[j - 1].value,
                                             temf[j].value
                                         };
+                                        previous = temf[j - 1].value;
                                         measure.sensors[i].samples[j - 1].value = FluxManagerParser.CalcMediana(arr);
                                     }
                                 }
