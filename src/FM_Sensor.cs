@@ -48,6 +48,9 @@ namespace FluxRevision {
             minValue = Double.MaxValue;
             maxValue = Double.MinValue;
             double somma = 0;
+            // An autosample sensor without a column in the records has no samples.
+            if (samples == null)
+                return;
             List<double> mediane = new List<double>();
             foreach (FM_Sample s in samples) {
                 mediane.Add(s.value);
