@@ -1,0 +1,368 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using FluxRevision.Map;
+using Xunit;
+
+namespace FluxRevision.Tests
+{
+    /// <summary>
+    /// One test for each job of the program, run as the user runs it.
+    /// </summary>
+    [Collection("program")]
+    public class JobTests
+    {
+        [Fact]
+        public void Start_RunsAWorkingCopyThatIsRemovedWhenTheProgramCloses()
+        {
+            string exe = Desktop.Install();
+            string copy = Path.Combine(Path.GetDirectoryName(exe), "~FluxRevision.exe");
+            try
+            {
+                Assert.True(Desktop.Start(exe, "http://127.0.0.1:9").WaitForExit(30000));
+                Assert.True(File.Exists(copy));
+                Assert.NotNull(Desktop.Window("Contoso Instruments Flux Revision " + TelneLix.VERSION, 30));
+                Assert.True(Desktop.Click("Cancel"));
+                Assert.True(Data.WaitFor(() => !File.Exists(copy), 30));
+            }
+            finally
+            {
+                Desktop.Stop(exe);
+            }
+        }
+
+        [Fact]
+        public void OpenFolder_ListsEveryMeasureAndKeepsTheFolderInTheSettings()
+        {
+            string folder = Data.Copy("flux");
+            List<string> points = new List<string>();
+            Ui.Session(folder, MODE.flux, Ui.Listed, delegate
+            {
+                for (int i = 0; i < Ui.List.list.Items.Count; i++)
+                    points.Add(Ui.Row(i)[0]);
+                return true;
+            });
+            Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" }, points);
+            XmlHandler.path = null;
+            XmlHandler.ParseXML();
+            Assert.Equal(folder, XmlHandler.path);
+        }
+
+        [Fact]
+        public void MissingTemperatureAndPressure_AreEstimatedFromElevationAndAsked()
+        {
+            Measure m = null;
+            Ui.Session(Data.Copy("missing"), MODE.flux,
+                () => Ui.Message("estimate it from elevation") && Ui.Click("Yes"),
+                delegate
+                {
+                    AckForm ack = Ui.Open<AckForm>();
+                    if (ack == null)
+                        return false;
+                    Ui.Get<TextBox>(ack, "tb_temp").Text = "warm";
+                    return Ui.Click("OK");
+                },
+                () => Ui.Message("Invalid value") && Ui.Click("OK"),
+                delegate
+                {
+                    Ui.Get<TextBox>(Ui.Open<AckForm>(), "tb_temp").Text = "25";
+                    return Ui.Click("OK");
+                },
+                delegate
+                {
+                    if (!Ui.Listed())
+                        return false;
+                    m = Ui.List.measureList[0];
+                    return true;
+                });
+            Assert.Equal(1013 * Math.Exp(-1026 * 0.000112), m.pressure, 6);
+            Assert.Equal(25, m.temperature);
+        }
+
+        [Fact]
+        public void List_ShowsTheChosenSpeciesSortedByFluxAndFiltered()
+        {
+            List<double> flux = new List<double>();
+            List<string> cells = new List<string>();
+            string count = null;
+            Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed, delegate
+            {
+                ListForm f = Ui.List;
+                f.cb_channels.SelectedIndex = 1;
+                Ui.Call(f.list, "OnColumnClick", new ColumnClickEventArgs(4));
+                for (int i = 0; i < 9; i++)
+                {
+                    Assert.Equal(f.measureList[i].sensors[1].flux, f.measureList[i].mflux);
+                    flux.Add(f.measureList[i].mflux);
+                    cells.Add(Ui.Row(i)[4]);
+                }
+                TextBox limit = Ui.Get<TextBox>(f, "tb_flux");
+                limit.Text = flux[4].ToString("R");
+                Ui.Call(limit, "OnKeyDown", new KeyEventArgs(Keys.Return));
+                count = Ui.Get<TextBox>(f, "tb_count").Text;
+                return true;
+            });
+            for (int i = 0; i < 9; i++)
+            {
+                Assert.Equal(flux[i].ToString("0.00E00"), cells[i]);
+                if (i > 0)
+                    Assert.True(flux[i] <= flux[i - 1]);
+            }
+            Assert.Equal("5 / 9", count);
+        }
+
+        [Fact]
+        public void Graph_OpensAWindowPerSpeciesRightOfTheList()
+        {
+            List<string> titles = new List<string>();
+            List<bool> rightOfList = new List<bool>();
+            string fluxBox = null;
+            Measure m = null;
+            Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed, delegate
+            {
+                Ui.List.list.Items[0].Selected = true;
+                return true;
+            }, delegate
+            {
+                m = Ui.List.measureList[0];
+                foreach (FluxCurveGraph g in Ui.Open<MainForm>().graphlist)
+                {
+                    titles.Add(g.Text);
+                    rightOfList.Add(g.Visible && g.Left >= Ui.List.Right);
+                }
+                fluxBox = Ui.Get<TextBox>(Ui.Open<MainForm>().graphlist[0], "tb_result1").Text;
+                return true;
+            });
+            Assert.Equal(new[] { " CO2    " + m.date, " CH4    " + m.date }, titles);
+            Assert.Equal(new[] { true, true }, rightOfList);
+            Assert.Equal(m.sensors[0].flux.ToString("0.000"), fluxBox);
+        }
+
+        [Fact]
+        public void SaveCurve_WritesTheRevisionIntoTheFileAndTheRow()
+        {
+            string folder = Data.Copy("flux");
+            FM_Sensor co2 = null;
+            string revisionCell = null;
+            Ui.Session(folder, MODE.flux, Ui.Listed, delegate
+            {
+                Ui.List.list.Items[0].Selected = true;
+                return true;
+            }, delegate
+            {
+                FluxCurveGraph window = Ui.Open<MainForm>().graphlist[0];
+                Ui.Find<Graph>(window).ContextMenuStrip.Items["bestreg"].PerformClick();
+                Ui.Get<Button>(window, "bt_save").PerformClick();
+                co2 = window.flux.sensor;
+                revisionCell = Ui.Row(0)[2];
+                return true;
+            });
+            FM_Measure saved = Data.Parse(folder, "m01.txt");
+            Assert.True(saved.revised);
+            Assert.Equal(saved.revisionDate.ToString(), revisionCell);
+            Assert.NotEqual(10, co2.leftLimit);
+            Assert.Equal(co2.leftLimit, saved.sensors[0].leftLimit);
+            Assert.Equal(co2.rightLimit, saved.sensors[0].rightLimit);
+            Assert.Equal(co2.flux, saved.sensors[0].flux, 3);
+            Assert.Equal(120, saved.sensors[0].samples.Length);
+        }
+
+        [Fact]
+        public void AutoRegression_RevisesEveryListedMeasureWithItsBestWindow()
+        {
+            string folder = Data.Copy("flux");
+            string progress = null;
+            Ui.Session(folder, MODE.flux, Ui.Listed,
+                () => Ui.Click("Start calculation"),
+                () => Ui.Message("This will update") && Ui.Click("Yes"),
+                delegate
+                {
+                    progress = Ui.Get<TextBox>(Ui.List, "tb_scorrimento").Text;
+                    return Ui.Get<Button>(Ui.List, "bt_autoregression").Enabled && Ui.Row(8)[2] != "";
+                });
+            Assert.Equal("9 / 9", progress);
+            foreach (string file in Directory.GetFiles(folder))
+            {
+                Measure original = Data.Sample("flux", Path.GetFileName(file));
+                FluxCurve best = new FluxCurve(original, original.sensors[0]);
+                best.CalculateBestRegression(COMPUTE_MODE.BESTPRODUCT);
+                FM_Measure revised = FluxManagerParser.ParseFile(file);
+                Assert.True(revised.revised);
+                Assert.Equal(original.sensors[0].leftLimit, revised.sensors[0].leftLimit);
+                Assert.Equal(original.sensors[0].rightLimit, revised.sensors[0].rightLimit);
+            }
+        }
+
+        [Fact]
+        public void MinimumNumberOfPoints_IsSavedWhenLeavingItsBox()
+        {
+            Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed, delegate
+            {
+                TextBox box = Ui.Get<TextBox>(Ui.List, "tb_minnumberpoints");
+                box.Text = "45";
+                Ui.Call(box, "OnLeave", EventArgs.Empty);
+                box.Text = "many";
+                Ui.Call(box, "OnLeave", EventArgs.Empty);
+                return true;
+            });
+            XmlHandler.minimum_number_of_points = 0;
+            XmlHandler.ParseXML();
+            Assert.Equal(45, XmlHandler.minimum_number_of_points);
+        }
+
+        [Fact]
+        public void Report_WritesARowPerMeasureWithItsUtmPosition()
+        {
+            string report = Path.Combine(Data.Empty(), "report.txt");
+            Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed,
+                () => Ui.Click("Create report"),
+                () => Ui.SaveAs(report),
+                () => File.Exists(report));
+            string[] lines = File.ReadAllLines(report);
+            Assert.Equal(10, lines.Length);
+            List<string> header = new List<string>(lines[0].Split('\t'));
+            string[] first = lines[1].Split('\t');
+            Assert.Equal(header.Count, first.Length);
+            Assert.Equal("1", first[header.IndexOf("POINT")]);
+            Assert.Equal("33", first[header.IndexOf("UTM ZONE")]);
+            Assert.Equal("500000.000000", first[header.IndexOf("UTM LONGITUDE")]);
+        }
+
+        [Fact]
+        public void Kml_WritesAPlacemarkPerMeasure()
+        {
+            string kml = Path.Combine(Data.Empty(), "points.kml");
+            Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed,
+                () => Ui.Click("Create KML"),
+                () => Ui.SaveAs(kml),
+                () => File.Exists(kml));
+            string text = File.ReadAllText(kml);
+            Assert.Equal(9, Regex.Matches(text, "<Placemark>").Count);
+            Assert.Contains("15.0005, 37.7504", text);
+        }
+
+        [Fact]
+        public void AverageMode_ListsDrawsAndReportsAverages()
+        {
+            string report = Path.Combine(Data.Empty(), "report.txt");
+            string[] row = null;
+            string[] columns = null;
+            string averageBox = null;
+            List<string> menu = new List<string>();
+            Measure m = null;
+            Ui.Session(Data.Copy("flux"), MODE.average, Ui.Listed, delegate
+            {
+                ListForm f = Ui.List;
+                columns = new[] { f.list.Columns[3].Text, f.list.Columns[4].Text };
+                row = Ui.Row(0);
+                m = f.measureList[0];
+                f.list.Items[0].Selected = true;
+                return true;
+            }, delegate
+            {
+                FluxCurveGraph window = Ui.Open<MainForm>().graphlist[0];
+                averageBox = Ui.Get<TextBox>(window, "tb_result0").Text;
+                foreach (ToolStripItem item in Ui.Find<Graph>(window).ContextMenuStrip.Items)
+                    menu.Add(item.Name);
+                return true;
+            },
+                () => Ui.Click("Create report"),
+                () => Ui.SaveAs(report),
+                () => File.Exists(report));
+            XmlHandler.interpolation_mode = MODE.flux;
+            Assert.Equal(new[] { "Avg", "StdDev" }, columns);
+            Assert.Equal(m.sensors[0].average.ToString("0.00E00"), row[3]);
+            Assert.Equal(m.sensors[0].standardDeviation.ToString("0.00E00"), row[4]);
+            Assert.Equal(m.sensors[0].average.ToString("0.000"), averageBox);
+            Assert.Equal("bestdev", menu[0]);
+            Assert.DoesNotContain("bestreg", menu);
+            Assert.Contains("1:CO2_AVERAGE", File.ReadAllLines(report)[0]);
+        }
+
+        [Fact]
+        public void FluxMap_KrigsTheCo2FluxesIntoAMapWindow()
+        {
+            Bitmap map = null;
+            string current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Data.Empty(); // kriging leaves its variogram files there
+            try
+            {
+                Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed, delegate
+                {
+                    Ui.Post(() => Ui.Call(Ui.List, "button1_Click", null, EventArgs.Empty));
+                    return true;
+                }, delegate
+                {
+                    SplineForm window = Ui.Open<SplineForm>();
+                    if (window == null)
+                        return false;
+                    map = new Bitmap(window.pictureBox.Image);
+                    return true;
+                });
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
+            HashSet<Color> colours = new HashSet<Color>();
+            for (int x = 60; x < 400; x += 10)
+                colours.Add(map.GetPixel(x, map.Height / 2));
+            Assert.True(colours.Count > 10);
+        }
+
+        [Fact]
+        public void UpdateCheck_OffersOnlyANewerVersionAndDownloadsIt()
+        {
+            string stub = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(stub, "stubs")))
+                stub = Path.GetDirectoryName(stub.TrimEnd('/'));
+            stub = Path.Combine(stub, "stubs", "update-server");
+            string served = Data.Empty();
+            Directory.CreateDirectory(Path.Combine(served, "downloads"));
+            File.WriteAllText(Path.Combine(served, "downloads", "FluxRevision.exe"), "the new version");
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            foreach (string version in new[] { "4.11", "4.12" })
+            {
+                string xml = File.ReadAllText(Path.Combine(stub, "downloads", "version.xml"));
+                File.WriteAllText(Path.Combine(served, "downloads", "version.xml"), Regex.Replace(xml, "<version>.*</version>", "<version>" + version + "</version>"));
+                ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Path.Combine(stub, "server.py") + "\" " + port + " \"" + served + "\"");
+                info.UseShellExecute = false;
+                info.RedirectStandardError = true;
+                Process server = Process.Start(info);
+                StringBuilder log = new StringBuilder();
+                server.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+                server.BeginErrorReadLine();
+                string exe = Desktop.Install();
+                try
+                {
+                    Desktop.Start(exe, "http://127.0.0.1:" + port);
+                    Assert.True(Data.WaitFor(() => { lock (log) return log.ToString().Contains("/downloads/version.xml"); }, 30));
+                    if (version == TelneLix.VERSION)
+                        Assert.Null(Desktop.Window("Upgrade", 3));
+                    else
+                    {
+                        Assert.NotNull(Desktop.Window("Upgrade", 10));
+                        Assert.True(Desktop.Click("Yes"));
+                        Assert.True(Data.WaitFor(() => File.ReadAllText(exe) == "the new version", 20));
+                        Assert.NotNull(Desktop.Window("Upgrade", 10));
+                    }
+                }
+                finally
+                {
+                    Desktop.Stop(exe);
+                    server.Kill();
+                }
+            }
+        }
+    }
+}
