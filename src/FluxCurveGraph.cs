@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace FluxRevision
@@ -49,7 +48,8 @@ namespace FluxRevision
 			Text = " " + fc.sensor.name + "    " + fc.measure.date.ToString();
 
 			// In average mode Graph fills only the first two boxes, with average and deviation.
-			if (XmlHandler.interpolation_mode == MODE.average) {
+			if (XmlHandler.interpolation_mode == MODE.average)
+			{
 				lb_result0.Text = "Average";
 				lb_result1.Text = "Std Dev";
 				lb_result2.Visible = false;
@@ -121,7 +121,7 @@ namespace FluxRevision
 		/// A window without a title is dropped by MainForm.ArrangeWindows and skipped by
 		/// ListForm.UpdateGraphIfOpened.
 		/// </summary>
-		private void OnClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+		private void OnClose(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
 			if (graph.need_to_save)
 			{
@@ -374,7 +374,7 @@ namespace FluxRevision
             this.Name = "FluxCurveGraph";
             this.ShowIcon = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.OnClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.OnClose);
             this.Resize += new System.EventHandler(this.OnResize);
             this.Shown += new System.EventHandler(this.OnShown);
             this.pn_info.ResumeLayout(false);
