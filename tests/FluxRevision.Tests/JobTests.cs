@@ -42,11 +42,10 @@ namespace FluxRevision.Tests
         public void OpenFolder_ListsEveryMeasureAndKeepsTheFolderInTheSettings()
         {
             string folder = Data.Copy("flux");
-            List<string> points = new List<string>();
+            List<string> points = null;
             Ui.Session(folder, MODE.flux, Ui.Listed, delegate
             {
-                for (int i = 0; i < Ui.List.list.Items.Count; i++)
-                    points.Add(Ui.Row(i)[0]);
+                points = Ui.Column(0);
                 return true;
             });
             Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" }, points);
@@ -90,19 +89,19 @@ namespace FluxRevision.Tests
         public void List_ShowsTheChosenSpeciesSortedByFluxAndFiltered()
         {
             List<double> flux = new List<double>();
-            List<string> cells = new List<string>();
+            List<string> cells = null;
             string count = null;
             Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed, delegate
             {
                 ListForm f = Ui.List;
                 f.cb_channels.SelectedIndex = 1;
                 Ui.Call(f.list, "OnColumnClick", new ColumnClickEventArgs(4));
-                for (int i = 0; i < 9; i++)
+                foreach (Measure m in f.measureList)
                 {
-                    Assert.Equal(f.measureList[i].sensors[1].flux, f.measureList[i].mflux);
-                    flux.Add(f.measureList[i].mflux);
-                    cells.Add(Ui.Row(i)[4]);
+                    Assert.Equal(m.sensors[1].flux, m.mflux);
+                    flux.Add(m.mflux);
                 }
+                cells = Ui.Column(4);
                 TextBox limit = Ui.Get<TextBox>(f, "tb_flux");
                 limit.Text = flux[4].ToString("R");
                 Ui.Call(limit, "OnKeyDown", new KeyEventArgs(Keys.Return));

@@ -12,14 +12,6 @@ namespace FluxRevision.Tests
     [Collection("program")]
     public class ListTests
     {
-        static List<string> Column(int column)
-        {
-            List<string> cells = new List<string>();
-            for (int i = 0; i < Ui.List.list.Items.Count; i++)
-                cells.Add(Ui.Row(i)[column]);
-            return cells;
-        }
-
         static string Count()
         {
             return Ui.Get<TextBox>(Ui.List, "tb_count").Text;
@@ -61,7 +53,7 @@ namespace FluxRevision.Tests
                 Ui.Get<TextBox>(f, "tb_errq").Text = "";
                 Ui.Call(Ui.Get<CheckBox>(f, "cb_revised"), "OnClick", EventArgs.Empty);
                 counts.Add(Count());
-                unrevised = Column(0);
+                unrevised = Ui.Column(0);
                 return true;
             });
             Assert.Equal(new[] { fluxAbove + " / 9", errqAbove + " / 9", "8 / 9" }, counts);
@@ -80,7 +72,7 @@ namespace FluxRevision.Tests
                 foreach (int column in new[] { 0, 0, 3, 1 })
                 {
                     Ui.Call(f.list, "OnColumnClick", new ColumnClickEventArgs(column));
-                    orders.Add(Column(0));
+                    orders.Add(Ui.Column(0));
                     if (column == 3)
                         foreach (Measure m in f.measureList)
                             errq.Add(m.merrq);

@@ -208,6 +208,14 @@ namespace FluxRevision.Tests
                 cells.Add(s.Text);
             return cells.ToArray();
         }
+
+        public static List<string> Column(int column)
+        {
+            List<string> cells = new List<string>();
+            for (int i = 0; i < List.list.Items.Count; i++)
+                cells.Add(Row(i)[column]);
+            return cells;
+        }
     }
 
     /// <summary>
