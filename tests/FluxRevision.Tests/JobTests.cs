@@ -289,27 +289,14 @@ namespace FluxRevision.Tests
         public void FluxMap_KrigsTheCo2FluxesIntoAMapWindow()
         {
             Bitmap map = null;
-            string current = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = Data.Empty(); // kriging leaves its variogram files there
-            try
+            Ui.FluxMap(Data.Copy("flux"), delegate
             {
-                Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed, delegate
-                {
-                    Ui.Post(() => Ui.Call(Ui.List, "button1_Click", null, EventArgs.Empty));
-                    return true;
-                }, delegate
-                {
-                    SplineForm window = Ui.Open<SplineForm>();
-                    if (window == null)
-                        return false;
-                    map = new Bitmap(window.pictureBox.Image);
-                    return true;
-                });
-            }
-            finally
-            {
-                Environment.CurrentDirectory = current;
-            }
+                SplineForm window = Ui.Open<SplineForm>();
+                if (window == null)
+                    return false;
+                map = new Bitmap(window.pictureBox.Image);
+                return true;
+            });
             HashSet<Color> colours = new HashSet<Color>();
             for (int x = 60; x < 400; x += 10)
                 colours.Add(map.GetPixel(x, map.Height / 2));

@@ -58,28 +58,15 @@ namespace FluxRevision.Tests
             for (int i = 10; i < 40; i++)
                 File.WriteAllText(Path.Combine(folder, "m" + i + ".txt"), text.Replace("15.000000E", "15.00" + i + "E").Replace("37.750000N", "37.75" + (i * 7 % 40) + "N"));
             bool cancelled = false;
-            string current = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = Data.Empty();
-            try
+            Ui.FluxMap(folder, delegate
             {
-                Ui.Session(folder, MODE.flux, Ui.Listed, delegate
-                {
-                    Ui.Post(() => Ui.Call(Ui.List, "button1_Click", null, EventArgs.Empty));
-                    return true;
-                }, delegate
-                {
-                    ProgressForm progress = Ui.Open<ProgressForm>();
-                    return progress != null && progress.labelStep.Text.EndsWith("2/2") && Ui.Click("Cancel");
-                }, delegate
-                {
-                    cancelled = Notify.GetStop();
-                    return Ui.Open<ProgressForm>() == null && Ui.Open<SplineForm>() != null;
-                });
-            }
-            finally
+                ProgressForm progress = Ui.Open<ProgressForm>();
+                return progress != null && progress.labelStep.Text.EndsWith("2/2") && Ui.Click("Cancel");
+            }, delegate
             {
-                Environment.CurrentDirectory = current;
-            }
+                cancelled = Notify.GetStop();
+                return Ui.Open<ProgressForm>() == null && Ui.Open<SplineForm>() != null;
+            });
             Assert.True(cancelled);
         }
     }

@@ -92,6 +92,33 @@ namespace FluxRevision.Tests
             Ui.Run(() => new MainForm().Show(), all.ToArray());
         }
 
+        /// <summary>
+        /// Opens the folder, starts the flux map as the list's hidden S button does, then runs
+        /// the steps. Kriging leaves its variogram files in the current folder, so that is an
+        /// empty one meanwhile.
+        /// </summary>
+        public static void FluxMap(string folder, params Func<bool>[] steps)
+        {
+            List<Func<bool>> all = new List<Func<bool>>();
+            all.Add(Listed);
+            all.Add(delegate
+            {
+                Post(() => Call(List, "button1_Click", null, EventArgs.Empty));
+                return true;
+            });
+            all.AddRange(steps);
+            string current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Data.Empty();
+            try
+            {
+                Session(folder, MODE.flux, all.ToArray());
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
+        }
+
         public static ListForm List { get { return Open<ListForm>(); } }
 
         public static bool Listed()
