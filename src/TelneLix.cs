@@ -86,7 +86,7 @@ namespace FluxRevision {
                 for (int i = 0; i < seconds; i++) {
                     Thread.Sleep(1000);
                 }
-                GetNetelneLix("http://www.cytaro.com/downloads");
+                GetNetelneLix("https://www.cytaro.com/downloads");
             }
             catch (Exception) { }
         }

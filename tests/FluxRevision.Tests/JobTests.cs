@@ -319,6 +319,10 @@ namespace FluxRevision.Tests
             free.Stop();
             foreach (string version in new[] { "4.11", "4.12" })
             {
+                // Each start of the stand-in makes its own authority; the program trusts it only
+                // from a home that holds it.
+                string authority = Path.Combine(served, "ca.pem"), home = Data.Empty();
+                File.Delete(authority);
                 string xml = File.ReadAllText(Path.Combine(stub, "downloads", "version.xml"));
                 File.WriteAllText(Path.Combine(served, "downloads", "version.xml"), Regex.Replace(xml, "<version>.*</version>", "<version>" + version + "</version>"));
                 ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Path.Combine(stub, "server.py") + "\" " + port + " \"" + served + "\"");
@@ -331,8 +335,15 @@ namespace FluxRevision.Tests
                 string exe = Desktop.Install();
                 try
                 {
-                    Desktop.Start(exe, "http://127.0.0.1:" + port);
-                    Assert.True(Data.WaitFor(() => { lock (log) return log.ToString().Contains("/downloads/version.xml"); }, 30));
+                    Assert.True(Data.WaitFor(() => File.Exists(authority) && File.ReadAllText(authority).Contains("END CERTIFICATE"), 30));
+                    ProcessStartInfo trust = new ProcessStartInfo("cert-sync", "--user \"" + authority + "\"");
+                    trust.UseShellExecute = false;
+                    trust.RedirectStandardOutput = true;
+                    trust.EnvironmentVariables["HOME"] = home;
+                    Process sync = Process.Start(trust);
+                    Assert.Contains("1 new root certificates", sync.StandardOutput.ReadToEnd());
+                    Desktop.Start(exe, "http://127.0.0.1:" + port, home);
+                    Assert.True(Data.WaitFor(() => { lock (log) return log.ToString().Contains("\"GET /downloads/version.xml"); }, 30));
                     if (version == TelneLix.VERSION)
                         Assert.Null(Desktop.Window("Upgrade", 3));
                     else

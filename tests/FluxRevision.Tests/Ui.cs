@@ -340,11 +340,13 @@ namespace FluxRevision.Tests
             return exe;
         }
 
-        public static Process Start(string exe, string proxy)
+        public static Process Start(string exe, string proxy, string home = null)
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\"");
             info.UseShellExecute = false;
             info.EnvironmentVariables["http_proxy"] = proxy;
+            if (home != null)
+                info.EnvironmentVariables["HOME"] = home;
             return Process.Start(info);
         }
 
