@@ -415,11 +415,11 @@ namespace FluxRevision
                             // Math.Abs keeps the result negative even if the number itself already
                             // carries a minus sign.
                             if (str.Contains("E"))
-                                measure.longitude = double.Parse(str.Substring(0, str.IndexOf("E")));
+                                measure.longitude = double.Parse(str.Substring(0, str.IndexOf("E")), CultureInfo.InvariantCulture);
                             else if (str.Contains("W"))
-                                measure.longitude = Math.Abs(double.Parse((str.Substring(0, str.IndexOf("W"))))) * -1;
+                                measure.longitude = Math.Abs(double.Parse((str.Substring(0, str.IndexOf("W"))), CultureInfo.InvariantCulture)) * -1;
                             else
-                                measure.longitude = double.Parse(str);
+                                measure.longitude = double.Parse(str, CultureInfo.InvariantCulture);
                         }
                     }
                     else if (str.StartsWith("LATITUDE="))
@@ -429,30 +429,30 @@ namespace FluxRevision
                         if (str.CompareTo("0") != 0)
                         {
                             if (str.Contains("N"))
-                                measure.latitude = double.Parse(str.Substring(0, str.IndexOf("N")));
+                                measure.latitude = double.Parse(str.Substring(0, str.IndexOf("N")), CultureInfo.InvariantCulture);
                             else if (str.Contains("S"))
-                                measure.latitude = Math.Abs(double.Parse((str.Substring(0, str.IndexOf("S"))))) * -1;
+                                measure.latitude = Math.Abs(double.Parse((str.Substring(0, str.IndexOf("S"))), CultureInfo.InvariantCulture)) * -1;
                             else
-                                measure.latitude = double.Parse(str);
+                                measure.latitude = double.Parse(str, CultureInfo.InvariantCulture);
                         }
                     }
                     else if (str.StartsWith("ELEVATION="))
                     {
                         str = str.Substring("ELEVATION=".Length + 1);
                         str.Trim();
-                        measure.elevation = double.Parse(str);
+                        measure.elevation = double.Parse(str, CultureInfo.InvariantCulture);
                     }                                       
                     else if (str.StartsWith("TEMPERATURE="))
                     {
                         str = str.Substring("TEMPERATURE=".Length + 1);
                         str.Trim();
-                        measure.temperature = double.Parse(str);
+                        measure.temperature = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("PRESSURE="))
                     {
                         str = str.Substring("PRESSURE=".Length + 1);
                         str.Trim();
-                        measure.pressure = double.Parse(str);
+                        measure.pressure = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("NOTE="))
                     {
@@ -472,7 +472,7 @@ namespace FluxRevision
                         // The version 2 ACK value is followed by a bracketed unit. Only the number
                         // before '(' is kept.
                         str = str.Substring(0, str.IndexOf('(')).Trim();
-                        measure.ack = double.Parse(str);
+                        measure.ack = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("TRACKS#="))
                     {
@@ -557,11 +557,11 @@ namespace FluxRevision
                         str.Trim();
 
                         if (str.Contains("E"))
-                            measure.longitude = double.Parse(str.Substring(0, str.IndexOf("E")));
+                            measure.longitude = double.Parse(str.Substring(0, str.IndexOf("E")), CultureInfo.InvariantCulture);
                         else if (str.Contains("W"))
-                            measure.longitude = Math.Abs(double.Parse((str.Substring(0, str.IndexOf("W"))))) * -1;
+                            measure.longitude = Math.Abs(double.Parse((str.Substring(0, str.IndexOf("W"))), CultureInfo.InvariantCulture)) * -1;
                         else
-                            measure.longitude = double.Parse(str);
+                            measure.longitude = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("LATITUDE:"))
                     {
@@ -569,49 +569,49 @@ namespace FluxRevision
                         str.Trim();
 
                         if (str.Contains("N"))
-                            measure.latitude = double.Parse(str.Substring(0, str.IndexOf("N")));
+                            measure.latitude = double.Parse(str.Substring(0, str.IndexOf("N")), CultureInfo.InvariantCulture);
                         else if (str.Contains("S"))
-                            measure.latitude = Math.Abs(double.Parse((str.Substring(0, str.IndexOf("S"))))) * -1;
+                            measure.latitude = Math.Abs(double.Parse((str.Substring(0, str.IndexOf("S"))), CultureInfo.InvariantCulture)) * -1;
                         else
-                            measure.latitude = double.Parse(str);
+                            measure.latitude = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("POSITION_ERROR (m):"))
                     {
                         str = str.Substring("POSITION_ERROR (m):".Length + 1);
                         str.Trim();
 
-                        measure.positionError = double.Parse(str);
+                        measure.positionError = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("ELEVATION_ERROR (m):"))
                     {
                         str = str.Substring("ELEVATION_ERROR (m):".Length + 1);
                         str.Trim();
 
-                        measure.elevationError = double.Parse(str);
+                        measure.elevationError = double.Parse(str, CultureInfo.InvariantCulture);
                     }                    
                     else if (str.StartsWith("ELEVATION (m):"))
                     {
                         str = str.Substring("ELEVATION (m):".Length + 1);
                         str.Trim();
-                        measure.elevation = double.Parse(str);
+                        measure.elevation = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("ELEVATION (meters):"))
                     {
                         str = str.Substring("ELEVATION (meters):".Length + 1);
                         str.Trim();
-                        measure.elevation = double.Parse(str);
+                        measure.elevation = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("TEMPERATURE"))
                     {
                         str = str.Substring("TEMPERATURE".Length + 7);
                         str.Trim();                        
-                        measure.temperature= double.Parse(str);
+                        measure.temperature= double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("PRESSURE (HPa):"))
                     {
                         str = str.Substring("PRESSURE (HPa):".Length + 1);
                         str.Trim();
-                        measure.pressure = double.Parse(str);
+                        measure.pressure = double.Parse(str, CultureInfo.InvariantCulture);
                     }                    
                     else if (str.StartsWith("ACCUMULATION CHAMBER:"))
                     {
@@ -657,19 +657,19 @@ namespace FluxRevision
                     {
                         str = str.Substring("ACK (mol/m^2/d)/(ppm/s):".Length + 1);
                         str.Trim();
-                        measure.ack = double.Parse(str);
+                        measure.ack = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("ACK (mol/sm/s)/(ppm/s):"))
                     {
                         str = str.Substring("ACK (mol/sm/s)/(ppm/s):".Length + 1);
                         str.Trim();
-                        measure.ack = double.Parse(str);
+                        measure.ack = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("RECORD_LENGTH (sec):"))
                     {
                         str = str.Substring("RECORD_LENGTH (sec):".Length + 1);
                         str.Trim();
-                        measure.recordLength = double.Parse(str);
+                        measure.recordLength = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else if (str.StartsWith("TRACKS#:"))
                     {
@@ -779,31 +779,31 @@ namespace FluxRevision
                 else if (str.StartsWith("FULL_SCALE="))
                 {
                     str = str.Substring("FULL_SCALE=".Length + 1);
-                    sensor.fs = double.Parse(str);
+                    sensor.fs = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("LEFT_LIMIT(sec)="))
                 {
                     str = str.Substring("LEFT_LIMIT(sec)=".Length + 1);
                     str.Trim();
-                    sensor.leftLimit = double.Parse(str);
+                    sensor.leftLimit = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("RIGHT_LIMIT(sec)="))
                 {
                     str = str.Substring("RIGHT_LIMIT(sec)=".Length + 1);
                     str.Trim();
-                    sensor.rightLimit = double.Parse(str);
+                    sensor.rightLimit = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("FLUX="))
                 {
                     str = str.Substring("FLUX=".Length + 1);
                     str.Trim();
-                    sensor.slope = double.Parse(str);
+                    sensor.slope = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("SR="))
                 {
                     str = str.Substring("SR=".Length + 1);
                     str.Trim();
-                    sensor.errq = double.Parse(str);
+                    sensor.errq = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str == null || str.Length == 0 || str.StartsWith("0") || str.StartsWith("***"))
                 {                    
@@ -941,19 +941,19 @@ namespace FluxRevision
                     str = str.Substring(str.IndexOf(":") + 2);
                     str = str.Trim();
                     if (!str.Contains(NA))
-                        sensor.fs = double.Parse(str);
+                        sensor.fs = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("LEFT_LIMIT (sec):"))
                 {
                     str = str.Substring("LEFT_LIMIT (sec):".Length + 1);
                     str.Trim();
-                    sensor.leftLimit = double.Parse(str);
+                    sensor.leftLimit = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("RIGHT_LIMIT (sec):"))
                 {
                     str = str.Substring("RIGHT_LIMIT (sec):".Length + 1);
                     str.Trim();
-                    sensor.rightLimit = double.Parse(str);
+                    sensor.rightLimit = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("FLUX ("))
                 {
@@ -965,52 +965,52 @@ namespace FluxRevision
                         int lastcolon = str.LastIndexOf(':');
                         str = str.Substring(lastcolon + 2);
                         str.Trim();
-                        sensor.flux = double.Parse(str)/1000;
+                        sensor.flux = double.Parse(str, CultureInfo.InvariantCulture)/1000;
                     }
                     else if (str.Contains("moles")) 
                     {                    
                         int lastcolon = str.LastIndexOf(':');
                         str = str.Substring(lastcolon + 2);
                         str.Trim();
-                        sensor.flux = double.Parse(str);
+                        sensor.flux = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                     else
                     {                                            
                         int lastcolon = str.LastIndexOf(':');
                         str = str.Substring(lastcolon + 2);
                         str.Trim();
-                        sensor.slope = double.Parse(str);
+                        sensor.slope = double.Parse(str, CultureInfo.InvariantCulture);
                     }
                 }
                 else if (str.StartsWith("R^2:"))
                 {
                     str = str.Substring("R^2:".Length + 1);
                     str.Trim();
-                    sensor.errq = double.Parse(str);
+                    sensor.errq = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("AVERAGE"))
                 {
                     str = str.Substring(str.IndexOf(":") + 2);
                     str.Trim();
-                    sensor.average = double.Parse(str);
+                    sensor.average = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("DEV.STD:"))
                 {
                     str = str.Substring(str.IndexOf(":") + 2);
                     str.Trim();
-                    sensor.standardDeviation = double.Parse(str);
+                    sensor.standardDeviation = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("MIN"))
                 {
                     str = str.Substring(str.IndexOf(":") + 2);
                     str.Trim();
-                    sensor.minValue = double.Parse(str);
+                    sensor.minValue = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("MAX"))
                 {
                     str = str.Substring(str.IndexOf(":") + 2);
                     str.Trim();
-                    sensor.maxValue = double.Parse(str);
+                    sensor.maxValue = double.Parse(str, CultureInfo.InvariantCulture);
                 }
                 else if (str.StartsWith("SENSOR#") || str.Contains("RECORD TRACKS"))
                 {                    
@@ -1040,7 +1040,7 @@ namespace FluxRevision
             {
                 int num_sensor = int.Parse(str.Substring(0, str.IndexOf('\t')));
                 str = str.Substring(str.IndexOf('\t') + 1);
-                double time = double.Parse(str.Substring(0, str.IndexOf('\t')));
+                double time = double.Parse(str.Substring(0, str.IndexOf('\t')), CultureInfo.InvariantCulture);
                 
                 // The sample array comes from the SAMPLES= line, so writing here depends on that
                 // line having appeared earlier in the sensor block. Otherwise samples is null, the
@@ -1048,7 +1048,7 @@ namespace FluxRevision
                 samples[num_sensor] = new FM_Sample();
                 samples[num_sensor].time = time;                
                 str = str.Substring(str.IndexOf('\t') + 1).Trim();
-                samples[num_sensor].value = double.Parse(str);
+                samples[num_sensor].value = double.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (Exception /*e*/)
             {
@@ -1100,7 +1100,7 @@ namespace FluxRevision
             {
                 int num_sensor = int.Parse(str.Substring(0, str.IndexOf('\t')));
                 str = str.Substring(str.IndexOf('\t') + 1);
-                double time = double.Parse(str.Substring(0, str.IndexOf('\t')));
+                double time = double.Parse(str.Substring(0, str.IndexOf('\t')), CultureInfo.InvariantCulture);
                 str = str.Substring(str.IndexOf('\t') + 1);
 
                 // Every value is read as text up to the next tab, so the last value in the row
@@ -1110,7 +1110,7 @@ namespace FluxRevision
                 {
                     FM_Sample temp = new FM_Sample();
                     temp.time = time;
-                    temp.value = double.Parse(str.Substring(0, str.IndexOf('\t')));
+                    temp.value = double.Parse(str.Substring(0, str.IndexOf('\t')), CultureInfo.InvariantCulture);
                     
                     if (samples[i] == null)
                         samples[i] = new List<FM_Sample>();

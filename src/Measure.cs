@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace FluxRevision
@@ -140,17 +141,17 @@ namespace FluxRevision
                         //					FILL WITH NEW VALUE OF FLUX
 
                         if (fileVersion == FILE_VERSION.VERSIONE_2) {
-                            post.Add("LEFT_LIMIT(sec)=\t" + sensor.leftLimit.ToString("0.000"));
-                            post.Add("RIGHT_LIMIT(sec)=\t" + sensor.rightLimit.ToString("0.000"));
-                            post.Add("FLUX=\t" + sensor.slope.ToString("0.000") + " " + sensor.unit + "/s");
-                            post.Add("SR=\t" + sensor.errq.ToString("0.000"));
+                            post.Add("LEFT_LIMIT(sec)=\t" + sensor.leftLimit.ToString("0.000", CultureInfo.InvariantCulture));
+                            post.Add("RIGHT_LIMIT(sec)=\t" + sensor.rightLimit.ToString("0.000", CultureInfo.InvariantCulture));
+                            post.Add("FLUX=\t" + sensor.slope.ToString("0.000", CultureInfo.InvariantCulture) + " " + sensor.unit + "/s");
+                            post.Add("SR=\t" + sensor.errq.ToString("0.000", CultureInfo.InvariantCulture));
                         }
                         else {
-                            post.Add("LEFT_LIMIT (sec):\t" + sensor.leftLimit.ToString("0.0"));
-                            post.Add("RIGHT_LIMIT (sec):\t" + sensor.rightLimit.ToString("0.0"));
-                            post.Add("FLUX (" + sensor.unit + "/sec):\t" + sensor.slope.ToString("0.000E+00"));
-                            post.Add("FLUX (moles/m^2/day):\t" + sensor.flux.ToString("0.000E+00"));
-                            post.Add("R^2:\t" + sensor.errq.ToString("0.000"));
+                            post.Add("LEFT_LIMIT (sec):\t" + sensor.leftLimit.ToString("0.0", CultureInfo.InvariantCulture));
+                            post.Add("RIGHT_LIMIT (sec):\t" + sensor.rightLimit.ToString("0.0", CultureInfo.InvariantCulture));
+                            post.Add("FLUX (" + sensor.unit + "/sec):\t" + sensor.slope.ToString("0.000E+00", CultureInfo.InvariantCulture));
+                            post.Add("FLUX (moles/m^2/day):\t" + sensor.flux.ToString("0.000E+00", CultureInfo.InvariantCulture));
+                            post.Add("R^2:\t" + sensor.errq.ToString("0.000", CultureInfo.InvariantCulture));
                             post.Add("");
                         }
 

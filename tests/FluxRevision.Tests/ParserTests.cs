@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace FluxRevision.Tests
@@ -62,11 +64,30 @@ namespace FluxRevision.Tests
             Assert.Equal(new double[] { 1, 2, 8, 8 }, Array.ConvertAll(samples, s => s.value));
         }
 
+        /// <summary>
+        /// The files keep dot decimals whatever the culture, such as Italian with its decimal
+        /// comma.
+        /// </summary>
         [Theory]
-        [InlineData("flux", "m01.txt", 0)]
-        [InlineData("flux", "m01.txt", 1)]
-        [InlineData("formats", "v2.txt", 0)]
-        public void ReviseFile_RewritesTheRevisionAndTheLimitsAndKeepsEveryRecord(string sample, string file, int sensor)
+        [InlineData("flux", "m01.txt", 0, "")]
+        [InlineData("flux", "m01.txt", 1, "")]
+        [InlineData("formats", "v2.txt", 0, "")]
+        [InlineData("flux", "m01.txt", 0, "it-IT")]
+        public void ReviseFile_RewritesTheRevisionAndTheLimitsAndKeepsEveryRecord(string sample, string file, int sensor, string culture)
+        {
+            CultureInfo current = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
+            try
+            {
+                Revise(sample, file, sensor);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = current;
+            }
+        }
+
+        static void Revise(string sample, string file, int sensor)
         {
             string folder = Data.Copy(sample);
             string path = Path.Combine(folder, file);
