@@ -66,11 +66,12 @@ namespace FluxRevision
 			numeroMinimoPuntiConsiderati = XmlHandler.minimum_number_of_points;
 			if(numeroMinimoPuntiConsiderati>arrayPunti.Length)
 				numeroMinimoPuntiConsiderati=arrayPunti.Length;
-			// Shrinks the minimum window so that it fits between the discarded head and tail. If
-			// the discards alone exceed the sample count, this goes negative and the index below
-			// falls outside the array.
-			if((arrayPunti.Length - numeroMinimoPuntiConsiderati - numeroPuntiInizialiScartati - numeroPuntiFinaliScartati)<0)
-				numeroMinimoPuntiConsiderati=arrayPunti.Length - numeroPuntiInizialiScartati - numeroPuntiFinaliScartati; 
+			// Shrinks the minimum window so that it fits between the discarded head and tail: a
+			// window of n spans the samples from its start to n further on, so n stays below the
+			// usable count. If the discards alone exceed the sample count, this goes negative and
+			// the index below falls outside the array.
+			if((arrayPunti.Length - numeroMinimoPuntiConsiderati - numeroPuntiInizialiScartati - numeroPuntiFinaliScartati)<1)
+				numeroMinimoPuntiConsiderati=arrayPunti.Length - numeroPuntiInizialiScartati - numeroPuntiFinaliScartati - 1; 
 
 			//i punti vengono selezionati
 			leftLimitMIN = arrayPunti[numeroPuntiInizialiScartati].time;

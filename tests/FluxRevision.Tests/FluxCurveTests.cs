@@ -32,7 +32,7 @@ namespace FluxRevision.Tests
         /// 120 samples a second apart: flat with noise up to 40 s, a clean rise of 1 a second up
         /// to 80 s, then a noisy rise of 4 a second.
         /// </summary>
-        static FluxCurve Curve()
+        static FluxCurve Curve(int minimumNumberOfPoints = 30)
         {
             FM_Sensor s = new FM_Sensor();
             s.unit = "ppm";
@@ -47,7 +47,7 @@ namespace FluxRevision.Tests
             Measure m = new Measure();
             m.ack = 2;
             m.sensors = new[] { s };
-            XmlHandler.minimum_number_of_points = 30;
+            XmlHandler.minimum_number_of_points = minimumNumberOfPoints;
             return new FluxCurve(m, s);
         }
 
@@ -72,6 +72,19 @@ namespace FluxRevision.Tests
 
             curve.CalculateBestRegression(COMPUTE_MODE.BESTPRODUCT);
             Assert.True(s.leftLimit >= 79, s.leftLimit + " " + s.rightLimit);
+        }
+
+        [Fact]
+        public void CalculateBestRegression_WithAMinimumOfAtLeastTheSampleCountFitsThemAll()
+        {
+            FluxCurve curve = Curve(120);
+            FM_Sensor s = curve.sensor;
+            curve.CalculateBestRegression(COMPUTE_MODE.MAXSLOPE);
+            Assert.Equal(0, s.leftLimit);
+            Assert.Equal(119, s.rightLimit);
+            double slope = s.slope;
+            curve.CalculateUserRegression();
+            Assert.Equal(slope, s.slope, 10);
         }
 
         [Fact]
