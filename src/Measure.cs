@@ -164,10 +164,13 @@ namespace FluxRevision
                             f2.WriteLine(post[i]);
                         f2.Close();
                     }
+                    else
+                        return false;
                 
             }
             catch (Exception e) {
                 MessageBox.Show(e.Message, "Flux Revision");
+                return false;
             }
             return true;
         }

@@ -110,5 +110,22 @@ namespace FluxRevision.Tests
             Assert.Equal(s.samples.Length, back.sensors[sensor].samples.Length);
             Assert.Equal(s.samples[s.samples.Length - 1].value, back.sensors[sensor].samples[s.samples.Length - 1].value);
         }
+
+        [Fact]
+        public void ReviseFile_FailsWhenTheFileCannotBeReadOrHasNoSuchSensor()
+        {
+            Measure m = Data.Sample("flux", "m01.txt");
+            FM_Sensor s = m.sensors[0];
+            bool noSensor = true, told = false;
+            m.path = Path.Combine(Data.Copy("flux"), "m01.txt");
+            Ui.Run(() => noSensor = m.ReviseFile(DateTime.Now, s.device, 99));
+            m.path = Path.Combine(Data.Empty(), "gone.txt");
+            bool noFile = true;
+            Ui.Run(() => noFile = m.ReviseFile(DateTime.Now, s.device, s.id),
+                () => (told = Ui.Message("gone.txt")) && Ui.Click("OK"));
+            Assert.False(noSensor);
+            Assert.False(noFile);
+            Assert.True(told);
+        }
     }
 }
