@@ -347,7 +347,7 @@ namespace FluxRevision
                 {
                     foreach (Measure m in measures)
                     {
-                        if( m.elevation != FM_Measure.INVALID_VALUE )
+                        if( m.elevation != FM_Measure.INVALID_VALUE && (m.pressure == 0 || m.pressure == FM_Measure.INVALID_VALUE) )
                             m.pressure = GetPressureFromQuote(m.elevation);
                         if ((m.temperature == FM_Measure.INVALID_VALUE || m.pressure == FM_Measure.INVALID_VALUE) && m.ack == 1)
                         {

@@ -57,8 +57,11 @@ namespace FluxRevision.Tests
         [Fact]
         public void MissingTemperatureAndPressure_AreEstimatedFromElevationAndAsked()
         {
-            Measure m = null;
-            Ui.Session(Data.Copy("missing"), MODE.flux,
+            // Beside the measure without them, one that has them keeps its own.
+            string folder = Data.Copy("missing");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "flux", "m01.txt"), Path.Combine(folder, "m01.txt"));
+            Measure m = null, measured = null;
+            Ui.Session(folder, MODE.flux,
                 () => Ui.Message("estimate it from elevation") && Ui.Click("Yes"),
                 delegate
                 {
@@ -78,11 +81,14 @@ namespace FluxRevision.Tests
                 {
                     if (!Ui.Listed())
                         return false;
-                    m = Ui.List.measureList[0];
+                    m = Array.Find(Ui.List.measureList, x => x.point == "26");
+                    measured = Array.Find(Ui.List.measureList, x => x.point == "1");
                     return true;
                 });
             Assert.Equal(1013 * Math.Exp(-1026 * 0.000112), m.pressure, 6);
             Assert.Equal(25, m.temperature);
+            Assert.Equal(1013, measured.pressure);
+            Assert.Equal(20, measured.temperature);
         }
 
         [Fact]
