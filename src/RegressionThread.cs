@@ -24,7 +24,7 @@ namespace FluxRevision
 				if (stop)
 					break;
 				if (m.selected) {
-					if (i == 0) {
+					if (useCommonBounds) {
 						foreach (FM_Sensor sensor in m.sensors) {
 							if (sensor.track == TRACK_TYPE.ON) {
 								if (useCommonBounds) {

@@ -206,6 +206,33 @@ namespace FluxRevision.Tests
         }
 
         [Fact]
+        public void AutoRegression_FixedGivesTheListedMeasuresTheLimitsOfTheFirstListedOne()
+        {
+            // Sorted by point, 9 comes first; the flux filter leaves it out, so 8 gives the limits.
+            string folder = Data.Copy("flux");
+            string eighth = Path.Combine(folder, "m08.txt");
+            File.WriteAllText(eighth, new Regex("LEFT_LIMIT \\(sec\\):\t10.0").Replace(File.ReadAllText(eighth), "LEFT_LIMIT (sec):\t20.0", 1));
+            Ui.Session(folder, MODE.flux, Ui.Listed, delegate
+            {
+                ListForm f = Ui.List;
+                Ui.Call(f.list, "OnColumnClick", new ColumnClickEventArgs(0));
+                Ui.Get<TextBox>(f, "tb_flux").Text = f.measureList[1].mflux.ToString("R");
+                Ui.Get<Button>(f, "bt_refresh").PerformClick();
+                Ui.Get<RadioButton>(f, "rb_regmodefixed").Checked = true;
+                return Ui.Click("Start calculation");
+            },
+                () => Ui.Message("This will update") && Ui.Click("Yes"),
+                () => Ui.Get<Button>(Ui.List, "bt_autoregression").Enabled && Ui.Row(7)[2] != "");
+            Assert.False(Data.Parse(folder, "m09.txt").revised);
+            for (int point = 1; point <= 8; point++)
+                foreach (FM_Sensor s in Data.Parse(folder, "m0" + point + ".txt").sensors)
+                {
+                    Assert.Equal(20, s.leftLimit);
+                    Assert.Equal(60, s.rightLimit);
+                }
+        }
+
+        [Fact]
         public void MinimumNumberOfPoints_IsSavedWhenLeavingItsBox()
         {
             Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed, delegate
