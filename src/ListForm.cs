@@ -1160,11 +1160,12 @@ namespace FluxRevision {
 							double rconc = 0;
 							// lconc and rconc take the value of the last sample at or before each
 							// limit, which assumes samples are in time order. If no sample
-							// precedes a limit, the value stays 0.
-							foreach (FM_Sample sample in selSpecie.samples) {
-								if (sample.time <= selSpecie.leftLimit) lconc = sample.value;
-								if (sample.time <= selSpecie.rightLimit) rconc = sample.value;
-							}
+							// precedes a limit, or the sensor has no samples, the value stays 0.
+							if (selSpecie.samples != null)
+								foreach (FM_Sample sample in selSpecie.samples) {
+									if (sample.time <= selSpecie.leftLimit) lconc = sample.value;
+									if (sample.time <= selSpecie.rightLimit) rconc = sample.value;
+								}
 							output += selSpecie.leftLimit.ToString("0.0") + SEPARATOR;
 							output += selSpecie.rightLimit.ToString("0.0") + SEPARATOR;
 							output += lconc.ToString("0.000E+00") + SEPARATOR;
