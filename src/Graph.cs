@@ -578,6 +578,8 @@ namespace FluxRevision
             // mouse. Otherwise the cached Image is shown as it is.
             if (limiteDaSpostare!=null)
             {
+                if (this.Image != null)
+                    this.Image.Dispose();
                 this.Image = null;
                 Paint();
 
@@ -1061,9 +1063,10 @@ namespace FluxRevision
             Color left = Color.Cyan;
             Color right = Color.Coral;
 
-            // Old Limit controls are removed before the new pair is added, so Controls only ever
-            // holds the two limits from the latest draw.
-            this.Controls.Clear();
+            // Old Limit controls are removed and disposed before the new pair is added, so Controls
+            // only ever holds the two limits from the latest draw.
+            while (this.Controls.Count > 0)
+                this.Controls[0].Dispose();
 
             // llPixel and rlPixel are stored here for the hit test in GetMostCloseCursor and the
             // point colouring in drawSinglePoint. Both only hold values after a draw.
@@ -1153,6 +1156,8 @@ namespace FluxRevision
         {
             calculateMinMaxGraphValue(this.Width, this.Height);
             Bitmap bmp=drawAll();
+            if (Image != null)
+                Image.Dispose();
             Image = bmp;
         }
 

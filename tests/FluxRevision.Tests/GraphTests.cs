@@ -45,10 +45,13 @@ namespace FluxRevision.Tests
             FM_Sensor co2 = null;
             string slopeBox = null;
             bool asked = false;
+            Control[] limits = null;
             Ui.Session(folder, MODE.flux, Ui.Listed, SelectFirst, delegate
             {
                 FluxCurveGraph window = Co2Window;
                 Graph g = Ui.Find<Graph>(window);
+                limits = new Control[g.Controls.Count];
+                g.Controls.CopyTo(limits, 0);
                 Mouse(g, "OnMouseDown", 1, 1, g.Height / 2);
                 Mouse(g, "OnMouseMove", 0, g.Width / 4, g.Height / 2);
                 Mouse(g, "OnMouseUp", 1, g.Width / 4, g.Height / 2);
@@ -68,6 +71,8 @@ namespace FluxRevision.Tests
             Assert.Equal(co2.slope.ToString("0.000"), slopeBox);
             Assert.True(asked);
             Assert.Equal(co2.leftLimit, Data.Parse(folder, "m01.txt").sensors[0].leftLimit);
+            Assert.Equal(2, limits.Length);
+            Assert.All(limits, c => Assert.True(c.IsDisposed));
         }
 
         [Fact]
