@@ -62,7 +62,7 @@ namespace FluxRevision {
             }
             mediane.Sort();
             int size = mediane.Count;
-            if (size > 1) {
+            if (size > 0) {
                 int pos = size / 2;
                 if (size % 2 == 0) {
                     mediana = (mediane[pos] + mediane[pos - 1]) / 2;

@@ -9,7 +9,7 @@ namespace FluxRevision
 {
     class Graph : PictureBox
     {
-        private const string carattereGrafico="Time New Roman";
+        private const string carattereGrafico="Times New Roman";
         private const float dimCarattereGrafico=7.5f;
         public bool need_to_save = false;
         public int jpegWidth = 800;
@@ -251,7 +251,7 @@ namespace FluxRevision
             saveFileDialog1.Filter = "Comma Separated Files (*.csv)|*.csv";
             // The CSV uses ';' as the separator with a trailing ';' on each line. Time has one
             // decimal, and values use the current culture.
-            saveFileDialog1.FileName = graphForm.Text.Replace(' ', '_').Replace('\\', '.').Replace('/', '.').Replace("____", "_").Substring(1) + ".csv";
+            saveFileDialog1.FileName = graphForm.Text.Replace(' ', '_').Replace('\\', '.').Replace('/', '.').Replace("____", "_").Replace(":", ".").Substring(1) + ".csv";
 
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
@@ -276,7 +276,7 @@ namespace FluxRevision
             saveFileDialog1.DefaultExt = "txt";
             saveFileDialog1.CheckPathExists = true;
             saveFileDialog1.Filter = "Text Files (*.txt)|*.txt";
-            saveFileDialog1.FileName = graphForm.Text.Replace(' ', '_').Replace('\\', '.').Replace('/', '.').Replace("____", "_").Substring(1) + ".txt";
+            saveFileDialog1.FileName = graphForm.Text.Replace(' ', '_').Replace('\\', '.').Replace('/', '.').Replace("____", "_").Replace(":", ".").Substring(1) + ".txt";
 
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
@@ -329,7 +329,7 @@ namespace FluxRevision
                 bmp = drawCurve(bmp);
                 bmp = drawRegressionLine(bmp);
                 bmp = drawRectangle(bmp);
-                bmp.Save(saveFileDialog1.FileName);
+                bmp.Save(saveFileDialog1.FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
                 graphForm.Cursor = cursor;
             }
         }
@@ -1323,7 +1323,7 @@ namespace FluxRevision
                 }
                 // The slope error as a percentage of the slope. A NaN, for example 0/0, leaves the
                 // box empty. Values under 0.95 get one decimal.
-                double perc = ((s.slope_err / s.slope) * 100);
+                double perc = Math.Abs((s.slope_err / s.slope) * 100);
                 if (double.IsNaN(perc))
                 {
                     textboxes[3].Text = "";

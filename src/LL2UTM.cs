@@ -190,6 +190,8 @@ namespace FluxRevision
                 ILON = (int)(SLON / 21600);
                 IZN = 30 - ILON;
                 if (SLON < 0) IZN = 31 - ILON;
+                // Longitude exactly 180 W or 180 E belongs to zone 1 or 60.
+                IZN = System.Math.Min(System.Math.Max(IZN, 1), 60);
             }
             if (System.Math.Abs(IZN) <= 30)
             {
@@ -235,7 +237,7 @@ namespace FluxRevision
                    (5 - 18 * TANL2 + TANL2 * TANL2 + 72 * ANW - 58 * EPS2) * SINVX * SINVX * SINVX * SINVX * SINVX / 120);
             XL = XL + 500000;
             YL = ARCM + GG * Math.Tan(ARG) * (SINVX * SINVX / 2 + (5 - TANL2 + 9 * ANW + 4 * ANW * ANW) * SINVX * SINVX * SINVX * SINVX / 24 +
-                                   (61 - 58 * TANL2 + TANL2 * TANL2 + 600 * ANW - 3300 * EPS2) * SINVX * SINVX * SINVX * SINVX * SINVX * SINVX / 720);
+                                   (61 - 58 * TANL2 + TANL2 * TANL2 + 600 * ANW - 330 * EPS2) * SINVX * SINVX * SINVX * SINVX * SINVX * SINVX / 720);
             YL = XC * YL;
             // Southern hemisphere northings get the 10,000,000 m false northing.
             if (IZN < 0 || SLAT < 0) YL = YL + 10000000;

@@ -1001,7 +1001,7 @@ namespace FluxRevision {
 				if (list.Left < 0) list.Left = 0;
 
 				// i'm subtracting position of top + height of horizontalscrollbar * 1.4
-				list.Height = this.Bottom - list.Top - (int)(System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight * 1.4);
+				list.Height = this.Height - list.Top - (int)(System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight * 1.4);
 			}
 
 			// An exception from main.ArrangeWindows is swallowed, so resizing never fails on it.

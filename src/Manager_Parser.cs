@@ -616,7 +616,7 @@ namespace FluxRevision
                     else if (str.StartsWith("ACCUMULATION CHAMBER:"))
                     {
                         str = str.Substring("ACCUMULATION CHAMBER:".Length + 1);
-                        str.Trim();
+                        str = str.Trim();
 
                         // Chamber names are matched exactly and by case. Any other text becomes
                         // custom.
@@ -712,7 +712,7 @@ namespace FluxRevision
                 if (str.StartsWith("SENSOR="))
                 {
                     str = str.Substring("SENSOR=".Length + 1);
-                    str.Trim();
+                    str = str.Trim();
 
                     if (str.CompareTo("DIGITAL") == 0)
                     {                        
@@ -751,7 +751,7 @@ namespace FluxRevision
                 else if (str.StartsWith("TRACK="))
                 {
                     str = str.Substring("TRACK=".Length + 1);
-                    str.Trim();
+                    str = str.Trim();
                     if (str.CompareTo("ON") == 0)
                         sensor.track = TRACK_TYPE.ON;
                     else if (str.CompareTo("OFF") == 0)
@@ -762,7 +762,7 @@ namespace FluxRevision
                 else if (str.StartsWith("FILTER="))
                 {
                     str = str.Substring("FILTER=".Length + 1);
-                    str.Trim();
+                    str = str.Trim();
                     if (str.CompareTo("ON") == 0)
                         sensor.filter = true;
                     else
@@ -833,7 +833,7 @@ namespace FluxRevision
                 if (str.StartsWith("SENSOR:"))
                 {
                     str = str.Substring("SENSOR:".Length + 1);
-                    str.Trim();
+                    str = str.Trim();
 
                     if (str.CompareTo("DIG") == 0)
                     {
@@ -909,7 +909,7 @@ namespace FluxRevision
                 else if (str.StartsWith("TRACK:"))
                 {
                     str = str.Substring("TRACK:".Length + 1);
-                    str.Trim();
+                    str = str.Trim();
                     if (str.CompareTo("ON") == 0)
                         sensor.track = TRACK_TYPE.ON;
                     else if (str.CompareTo("OFF") == 0)
@@ -920,7 +920,7 @@ namespace FluxRevision
                 else if (str.StartsWith("FILTER:"))
                 {
                     str = str.Substring("FILTER:".Length + 1);
-                    str.Trim();
+                    str = str.Trim();
                     if (str.CompareTo("ON") == 0)
                         sensor.filter = true;
                     else

@@ -123,7 +123,7 @@ namespace FluxRevision
                                 num_discarded_points_end = num;
                         }
                         if (reader.LocalName.Equals("minimum_number_of_points")) {
-                            int num = 0;
+                            int num = -1;
                             try {
                                 num = Int32.Parse(reader.ReadString());
                             }
