@@ -1,13 +1,14 @@
 using System;
 using System.IO;
+using System.Security;
 
 namespace FluxRevision.Map
 {
     public class KMLCreator
     {
         /// <summary>
-        /// Writes one KML placemark per measure with valid coordinates; text fields are inserted
-        /// without XML escaping.
+        /// Writes one KML placemark per measure with valid coordinates; text fields are XML
+        /// escaped.
         /// </summary>
         public static void createKML(string Filename, string nomeCampagna, Measure[] measures)
         {
@@ -17,7 +18,7 @@ namespace FluxRevision.Map
             m_streamWriter.WriteLine ("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
             m_streamWriter.WriteLine("<kml xmlns=\"http://www.opengis.net/kml/2.2\">");
             m_streamWriter.WriteLine("<Document>");
-            m_streamWriter.WriteLine("  <name>" + nomeCampagna + "</name>");
+            m_streamWriter.WriteLine("  <name>" + SecurityElement.Escape(nomeCampagna) + "</name>");
             m_streamWriter.WriteLine("  <open>1</open>");
             m_streamWriter.WriteLine("<Folder>");
             m_streamWriter.WriteLine("  <name>Flux Measure points</name>");
@@ -29,7 +30,7 @@ namespace FluxRevision.Map
                 if (measures[i].latitude == FM_Measure.INVALID_VALUE || measures[i].longitude == FM_Measure.INVALID_VALUE)
                     continue; //Le misure che hanno coordinate non valide le scarto
                 m_streamWriter.WriteLine("  <Placemark>");
-                m_streamWriter.WriteLine("  <name>" + measures[i].point + "</name>");
+                m_streamWriter.WriteLine("  <name>" + SecurityElement.Escape(measures[i].point) + "</name>");
                 m_streamWriter.WriteLine("  <description>");
                 
                 string note = "Date: " + measures[i].date.ToShortDateString() + " " + measures[i].date.ToShortTimeString();
@@ -59,7 +60,7 @@ namespace FluxRevision.Map
                 }
                 note += "\n";
 
-                m_streamWriter.WriteLine(note);
+                m_streamWriter.WriteLine(SecurityElement.Escape(note));
                 m_streamWriter.WriteLine("  </description>");
                 m_streamWriter.WriteLine("      <extrude>0</extrude>");
                 m_streamWriter.WriteLine("      <altitudeMode>clampToGround </altitudeMode>");

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using System.Xml;
 using FluxRevision.Map;
 using Xunit;
 
@@ -271,13 +272,18 @@ namespace FluxRevision.Tests
         public void Kml_WritesAPlacemarkPerMeasure()
         {
             string kml = Path.Combine(Data.Empty(), "points.kml");
-            Ui.Session(Data.Copy("flux"), MODE.flux, Ui.Listed,
+            string folder = Data.Copy("flux"), first = Path.Combine(folder, "m01.txt");
+            File.WriteAllText(first, File.ReadAllText(first).Replace("NOTE:\tnone", "NOTE:\tvent & <fumarole>"));
+            Ui.Session(folder, MODE.flux, Ui.Listed,
                 () => Ui.Click("Create KML"),
                 () => Ui.SaveAs(kml),
                 () => File.Exists(kml));
             string text = File.ReadAllText(kml);
             Assert.Equal(9, Regex.Matches(text, "<Placemark>").Count);
             Assert.Contains("15.0005, 37.7504", text);
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(text);
+            Assert.Contains("Note: vent & <fumarole>", document.DocumentElement.InnerText);
         }
 
         [Fact]
