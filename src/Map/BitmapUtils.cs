@@ -288,14 +288,15 @@ namespace FluxRevision.Map
         /// <summary>
         /// Consecutive pairs in lines are the segment endpoints produced by ContourLines.contour; a
         /// segment is drawn only when both ends share the same level and differ in both x and y.
+        /// A copy is left in the temporary folder.
         /// </summary>
-        public static void DrawContourLines(Vec[] lines, int w, int h, double minX, double maxX, double minY, double maxY)
+        public static Bitmap DrawContourLines(Vec[] lines, int w, int h, double minX, double maxX, double minY, double maxY)
         {
             Bitmap bmp = new Bitmap(w, h);
             Graphics g = Graphics.FromImage(bmp);
             Pen pen = new Pen(Color.Black);
 
-            for (int i = 0; i < lines.Length - 1; i++)
+            for (int i = 0; i < lines.Length - 1; i += 2)
             {
                 if (lines[i].x != lines[i + 1].x && lines[i].y != lines[i + 1].y && lines[i].z == lines[i + 1].z)
                 {
@@ -304,7 +305,8 @@ namespace FluxRevision.Map
                     g.DrawLine(pen, p1, p2);
                 }
             }
-            bmp.Save("C:\\cont.bmp");
+            bmp.Save(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cont.bmp"));
+            return bmp;
         }
     }
 }
