@@ -128,6 +128,8 @@ namespace FluxRevision.Map
             Pen p1 = new Pen(Color.Black);
             Font font = new Font("", 8);
 
+            // The bar and its top label need 225 rows, so a lower map gets a taller legend.
+            h = Math.Max(h, 225);
             Bitmap bmp = new Bitmap(RIGHT_MARGIN, h);
             Graphics g = Graphics.FromImage(bmp);
             g.FillRectangle(Brushes.White, 0, 0, bmp.Width, bmp.Height);
@@ -180,8 +182,7 @@ namespace FluxRevision.Map
             return bmp;
         }
         /// <summary>
-        /// The result is as tall as the taller input; any area below the shorter one stays
-        /// transparent.
+        /// The result is as tall as the taller input; any area below the shorter one is white.
         /// </summary>
         public static Bitmap ConcatHorizontallyBitmaps(Bitmap bmp1, Bitmap bmp2)
         {
@@ -197,6 +198,7 @@ namespace FluxRevision.Map
             Graphics grfx = Graphics.FromImage(outputImage);
 
             //draw images to the output image
+            grfx.Clear(Color.White);
             grfx.DrawImage(bmp1, 0, 0, bmp1.Width, bmp1.Height);
             grfx.DrawImage(bmp2, bmp1.Width, 0);
 

@@ -327,8 +327,12 @@ namespace FluxRevision.Tests
         [Fact]
         public void FluxMap_KrigsTheCo2FluxesIntoAMapWindow()
         {
+            // The points spread twice as far east as north, so the map is lower than its legend.
+            string folder = Data.Copy("flux");
+            foreach (string file in Directory.GetFiles(folder))
+                File.WriteAllText(file, File.ReadAllText(file).Replace("37.750400N", "37.750200N").Replace("37.750800N", "37.750400N"));
             Bitmap map = null;
-            Ui.FluxMap(Data.Copy("flux"), delegate
+            Ui.FluxMap(folder, delegate
             {
                 SplineForm window = Ui.Open<SplineForm>();
                 if (window == null)
@@ -340,6 +344,11 @@ namespace FluxRevision.Tests
             for (int x = 60; x < 400; x += 10)
                 colours.Add(map.GetPixel(x, map.Height / 2));
             Assert.True(colours.Count > 10);
+            HashSet<Color> legend = new HashSet<Color>();
+            for (int y = 0; y < map.Height; y++)
+                legend.Add(map.GetPixel(map.Width - 95, y));
+            // the red end of the bar is there too
+            Assert.Contains(legend, c => c.R == 255 && c.G < 10 && c.B == 0);
         }
 
         [Fact]
