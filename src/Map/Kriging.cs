@@ -251,7 +251,7 @@ namespace FluxRevision.Map
             semivarianze.Sort();
             ShowVariogramBitmap(semivarianze.ToArray());
 
-            StreamWriter sw = File.CreateText("C:\\semiv.txt");
+            StreamWriter sw = File.CreateText(Path.Combine(Path.GetTempPath(), "semiv.txt"));
             for (int i = 0; i < semivarianze.Count; i++)
             {
                 sw.WriteLine(semivarianze[i].distanza + "\t" + semivarianze[i].varianza + "\t" + semivarianze[i].coppie.Count);
@@ -318,7 +318,7 @@ namespace FluxRevision.Map
                 Point p1 = new Point(xX - segnoCroce / 2, yY - segnoCroce / 2);
                 g.DrawEllipse(p, p1.X, p1.Y, segnoCroce, segnoCroce);
             }
-            bmp.Save("C:\\var.bmp");
+            bmp.Save(Path.Combine(Path.GetTempPath(), "var.bmp"));
         }
 
         private static double Calibrate(double value, double y1, double y2, double x1, double x2)

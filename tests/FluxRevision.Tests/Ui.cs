@@ -94,8 +94,7 @@ namespace FluxRevision.Tests
 
         /// <summary>
         /// Opens the folder, starts the flux map as the list's hidden S button does, then runs
-        /// the steps. Kriging leaves its variogram files in the current folder, so that is an
-        /// empty one meanwhile.
+        /// the steps.
         /// </summary>
         public static void FluxMap(string folder, params Func<bool>[] steps)
         {
@@ -107,16 +106,7 @@ namespace FluxRevision.Tests
                 return true;
             });
             all.AddRange(steps);
-            string current = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = Data.Empty();
-            try
-            {
-                Session(folder, MODE.flux, all.ToArray());
-            }
-            finally
-            {
-                Environment.CurrentDirectory = current;
-            }
+            Session(folder, MODE.flux, all.ToArray());
         }
 
         public static ListForm List { get { return Open<ListForm>(); } }
