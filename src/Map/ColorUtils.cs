@@ -41,9 +41,9 @@ namespace FluxRevision.Map
                 BuildRedToBlueColors();
 
             if (scale < 0)
-                return RedToBlueColors[0];
-            else if (scale > 1023)
                 return RedToBlueColors[1023];
+            else if (scale > 1023)
+                return RedToBlueColors[0];
             else return RedToBlueColors[1023 - scale];
         }
     }
