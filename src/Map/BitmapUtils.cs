@@ -103,7 +103,9 @@ namespace FluxRevision.Map
                 val += System.Math.Abs(maxX - minX) / 4;
             }
             g.DrawLine(p1, LEFT_MARGIN, 0, w - RIGHT_MARGIN - 1, 0);
-
+            g.Dispose();
+            font.Dispose();
+            p1.Dispose();
 
             return bmp;
         }
@@ -142,6 +144,7 @@ namespace FluxRevision.Map
                 Pen pen = new Pen(c);
 
                 g.DrawLine(pen, 20, h - 20 - i, 50, h - 20 - i);
+                pen.Dispose();
 
                 if (i == 0)
                 {
@@ -177,7 +180,9 @@ namespace FluxRevision.Map
             // Vertical borders span rows h-20 up to h-219, matching the 200 drawn rows.
             g.DrawLine(p1, 20, h - 20, 20, h - (200 + 19));
             g.DrawLine(p1, 50, h - 20, 50, h - (200 + 19));
-
+            g.Dispose();
+            font.Dispose();
+            p1.Dispose();
 
             return bmp;
         }
@@ -201,6 +206,7 @@ namespace FluxRevision.Map
             grfx.Clear(Color.White);
             grfx.DrawImage(bmp1, 0, 0, bmp1.Width, bmp1.Height);
             grfx.DrawImage(bmp2, bmp1.Width, 0);
+            grfx.Dispose();
 
             return outputImage;
         }
@@ -224,6 +230,7 @@ namespace FluxRevision.Map
             //draw images to the output image
             grfx.DrawImage(bmp1, 0, 0, bmp1.Width, bmp1.Height);
             grfx.DrawImage(bmp2, 0, bmp1.Height);
+            grfx.Dispose();
 
             return outputImage;
         }

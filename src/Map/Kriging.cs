@@ -319,6 +319,9 @@ namespace FluxRevision.Map
                 g.DrawEllipse(p, p1.X, p1.Y, segnoCroce, segnoCroce);
             }
             bmp.Save(Path.Combine(Path.GetTempPath(), "var.bmp"));
+            g.Dispose();
+            p.Dispose();
+            bmp.Dispose();
         }
 
         private static double Calibrate(double value, double y1, double y2, double x1, double x2)
