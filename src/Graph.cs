@@ -855,12 +855,14 @@ namespace FluxRevision
 
         /// <summary>
         /// The same timestamp is written to the list row and the file revision, so the two agree.
+        /// A file that could not be revised leaves the row and the changed limits as they are.
         /// </summary>
         public void saveFluxCurve()
         {
             DateTime now = DateTime.Now;
+            if (!m.ReviseFile(now, s.device, s.id))
+                return;
             listForm.UpdateRow(m, now);
-            m.ReviseFile(now, s.device, s.id);
             need_to_save = false;
         }
 

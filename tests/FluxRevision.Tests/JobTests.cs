@@ -156,7 +156,7 @@ namespace FluxRevision.Tests
         {
             string folder = Data.Copy("flux");
             FM_Sensor co2 = null;
-            string revisionCell = null;
+            string revisionCell = null, failedCell = null, gone = null;
             Ui.Session(folder, MODE.flux, Ui.Listed, delegate
             {
                 Ui.List.list.Items[0].Selected = true;
@@ -168,8 +168,24 @@ namespace FluxRevision.Tests
                 Ui.Get<Button>(window, "bt_save").PerformClick();
                 co2 = window.flux.sensor;
                 revisionCell = Ui.Row(0)[2];
+                // a file that is gone cannot be revised, and its row says so
+                gone = Ui.List.measureList[1].path;
+                File.Delete(gone);
+                Ui.List.list.Items[1].Selected = true;
                 return true;
-            });
+            }, delegate
+            {
+                Button save = Ui.Get<Button>(Ui.Open<MainForm>().graphlist[0], "bt_save");
+                Ui.Post(save.PerformClick);
+                return true;
+            },
+                () => Ui.Message(Path.GetFileName(gone)) && Ui.Click("OK"),
+                delegate
+                {
+                    failedCell = Ui.Row(1)[2];
+                    return true;
+                });
+            Assert.Equal("", failedCell);
             FM_Measure saved = Data.Parse(folder, "m01.txt");
             Assert.True(saved.revised);
             Assert.Equal(saved.revisionDate.ToString(), revisionCell);
