@@ -53,9 +53,9 @@ namespace FluxRevision
 							}
 						}
 					}
+					form.UpdateRow(m, now);
+					form.UpdateGraphIfOpened(m);
 				}
-				form.UpdateRow(m, now);
-				form.UpdateGraphIfOpened(m);
 				i++;
 				form.UpdateProgressLabel(i + " / " + form.measureList.Length);
 			}

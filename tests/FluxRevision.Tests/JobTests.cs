@@ -228,6 +228,7 @@ namespace FluxRevision.Tests
             // Sorted by point, 9 comes first; the flux filter leaves it out, so 8 gives the limits.
             string folder = Data.Copy("flux");
             string eighth = Path.Combine(folder, "m08.txt");
+            bool ninthShownRevised = true;
             File.WriteAllText(eighth, new Regex("LEFT_LIMIT \\(sec\\):\t10.0").Replace(File.ReadAllText(eighth), "LEFT_LIMIT (sec):\t20.0", 1));
             Ui.Session(folder, MODE.flux, Ui.Listed, delegate
             {
@@ -239,8 +240,14 @@ namespace FluxRevision.Tests
                 return Ui.Click("Start calculation");
             },
                 () => Ui.Message("This will update") && Ui.Click("Yes"),
-                () => Ui.Get<Button>(Ui.List, "bt_autoregression").Enabled && Ui.Row(7)[2] != "");
+                () => Ui.Get<Button>(Ui.List, "bt_autoregression").Enabled && Ui.Row(7)[2] != "",
+                delegate
+                {
+                    ninthShownRevised = Array.Find(Ui.List.measureList, m => m.point == "9").revised;
+                    return true;
+                });
             Assert.False(Data.Parse(folder, "m09.txt").revised);
+            Assert.False(ninthShownRevised);
             for (int point = 1; point <= 8; point++)
                 foreach (FM_Sensor s in Data.Parse(folder, "m0" + point + ".txt").sensors)
                 {
