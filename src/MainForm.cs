@@ -273,11 +273,11 @@ namespace FluxRevision
             bool inconsistentAC = false;
             int index = 0;
             List<Measure> measures = new List<Measure>();
-            bool no_elevation = false;
-            // Despite their names, no_temperature and no_pressure stay true while data is present.
-            // They become false once any file lacks the value, and a false value triggers AckForm.
-            bool no_temperature = true;
-            bool no_pressure = true;
+            bool pressure_from_elevation = false;
+            // all_have_temperature and all_have_pressure stay true while data is present. They
+            // become false once any file lacks the value, and a false value triggers AckForm.
+            bool all_have_temperature = true;
+            bool all_have_pressure = true;
             foreach (string file in files)
             {
                 // CSI file (Fluxmanager)
@@ -312,19 +312,19 @@ namespace FluxRevision
 
                     // check for invalid pressure
 					if (m.pressure == 0 || m.pressure == FM_Measure.INVALID_VALUE)
-						no_pressure = false;
+						all_have_pressure = false;
 
 					// Check for temperature
 					if (m.temperature == FM_Measure.INVALID_VALUE)
-						no_temperature = false;
+						all_have_temperature = false;
 
 					// ACK probe measurement missing pressure but with elevation: pressure can be estimated
                     if ((m.pressure == 0 || m.temperature == FM_Measure.INVALID_VALUE || m.pressure == FM_Measure.INVALID_VALUE) && m.ack == 1)
                     {
-                        // no_elevation is set when an ACK measurement lacks pressure but has an
-                        // elevation, which means pressure can be estimated.
+                        // pressure_from_elevation is set when an ACK measurement lacks pressure but
+                        // has an elevation, which means pressure can be estimated.
                         if ( m.pressure == FM_Measure.INVALID_VALUE && m.elevation != FM_Measure.INVALID_VALUE) 
-                            no_elevation = true;
+                            pressure_from_elevation = true;
                     }
 
                     measures.Add(m);
@@ -340,7 +340,7 @@ namespace FluxRevision
 			}
 
             // do I need to estimate baromtetric pressure?
-            if (no_elevation)
+            if (pressure_from_elevation)
             {
                 DialogResult Result = MessageBox.Show("One or more measures are missing barometric pressure data. Do you want to estimate it from elevation?", "ACK calculation", MessageBoxButtons.YesNo);
                 if (Result == DialogResult.Yes)
@@ -352,7 +352,7 @@ namespace FluxRevision
                         if ((m.temperature == FM_Measure.INVALID_VALUE || m.pressure == FM_Measure.INVALID_VALUE) && m.ack == 1)
                         {
                             if (m.pressure == FM_Measure.INVALID_VALUE && m.elevation != FM_Measure.INVALID_VALUE)
-                                no_elevation = true;
+                                pressure_from_elevation = true;
                         }
 
                     }
@@ -361,7 +361,7 @@ namespace FluxRevision
             
             // AckForm opens when chamber types conflict or any temperature or pressure is missing.
             // Cancelling it aborts the scan.
-            if (inconsistentAC || !no_pressure || !no_temperature)
+            if (inconsistentAC || !all_have_pressure || !all_have_temperature)
             {
                 AckForm ack = new AckForm();
                 // The combo box indices must match the order used by the acktype switch below.
