@@ -285,10 +285,10 @@ namespace FluxRevision {
 			else bt_hide.Text = "Hide";
 
             // Copies the chosen species' values into the measure's merrq/mflux/maverage/mstddev
-            // fields, which drive list display, filters and sorts. Here found means "not matched":
-            // measures without a tracked sensor of that species get NaN.
+            // fields, which drive list display, filters and sorts. Measures without a tracked
+            // sensor of that species get NaN.
             foreach (Measure measure in measureList) {
-				bool found = true;
+				bool missing = true;
 				for (int i = 0; i < measure.sensors.Length; i++) {
 					FM_Sensor sensor = measure.sensors[i];
 					string text = cb_channels.Text;
@@ -300,16 +300,15 @@ namespace FluxRevision {
 						measure.mflux = measure.sensors[i].flux;
 						measure.maverage = measure.sensors[i].average;
 						measure.mstddev = measure.sensors[i].standardDeviation;
-						found = false;
+						missing = false;
 						break;
 					}
 				}
-				if (found) {
+				if (missing) {
 					measure.merrq = double.NaN;
 					measure.mflux = double.NaN;
 					measure.maverage = double.NaN;
 					measure.mstddev = double.NaN;					
-					found = false;
 				}
 			}
 			FillList();
@@ -464,9 +463,8 @@ namespace FluxRevision {
 		/// </summary>
 		public void UpdateRow(Measure measure, DateTime date) {
 			if (!this.InvokeRequired) {
-				// found means "not matched", as in OnChangeCurve. When the current species is
-				// missing, only merrq and mflux are cleared.
-				bool found = true;
+				// When the current species is missing, only merrq and mflux are cleared.
+				bool missing = true;
 				for (int i = 0; i < measure.sensors.Length; i++) {
 					FM_Sensor sensor = measure.sensors[i];
 					string text = cb_channels.Text;
@@ -484,14 +482,13 @@ namespace FluxRevision {
 							measure.merrq = measure.sensors[i].errq;
 							measure.mflux = measure.sensors[i].flux;
 						}
-						found = false;
+						missing = false;
 						break;
 					}
 				}
-				if (found) {
+				if (missing) {
 					measure.merrq = double.NaN;
 					measure.mflux = double.NaN;
-					found = false;
 				}
 
 				// Only the row already showing this measure is patched. Measures filtered out have
