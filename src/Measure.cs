@@ -93,49 +93,49 @@ namespace FluxRevision
                         else
                             idToWrite = "SENSOR_ID:\t" + (sensor.id);
                         idToWrite2 = "SENSOR_ID:\t" + sensor.device + ":" + sensor.id;
-                        int iii = -1;
+                        int limitsLine = -1;
 
 
                         for (int i = 0; i < prev.Count; i++) {
                             if (prev[i].Contains("SENSOR_ID")) {
                                 if (prev[i].Substring(10).Contains(":")) {
                                     if (String.Compare(prev[i], idToWrite2, true) == 0) {
-                                        iii = i + 5;
+                                        limitsLine = i + 5;
                                         break;
                                     }
                                 }
                                 else {
                                     if (String.Compare(prev[i], idToWrite, true) == 0) {
-                                        iii = i + 5;
+                                        limitsLine = i + 5;
                                         break;
                                     }
                                 }
                             }
                         }
 
-                        if (iii == -1 || iii + 4 >= prev.Count) {
+                        if (limitsLine == -1 || limitsLine + 4 >= prev.Count) {
                             MessageBox.Show("I couldn't update the file", "Flux Revision");
                             return false;
                         }
-                        int yy = -1;
-                        for (int i = iii + 1; i < prev.Count; i++) {
+                        int nextBlockLine = -1;
+                        for (int i = limitsLine + 1; i < prev.Count; i++) {
                             if (prev[i].Contains("SENSOR#")) {
-                                yy = i;
+                                nextBlockLine = i;
                                 break;
                             }
                         }
-                        if (yy < 0) {
-                            for (int i = iii + 1; i < prev.Count; i++) {
+                        if (nextBlockLine < 0) {
+                            for (int i = limitsLine + 1; i < prev.Count; i++) {
                                 if (prev[i].Contains("RECORD TRACKS")) {
-                                    yy = i;
+                                    nextBlockLine = i;
                                     break;
                                 }
                             }
                         }
                         // Version 2 records follow the SR= line at once.
                         if (fileVersion == FILE_VERSION.VERSIONE_2)
-                            yy = iii + 4;
-                        for (int i = 2; i < iii; i++) {
+                            nextBlockLine = limitsLine + 4;
+                        for (int i = 2; i < limitsLine; i++) {
                             post.Add(prev[i]);
                         }
                         //					FILL WITH NEW VALUE OF FLUX
@@ -155,7 +155,7 @@ namespace FluxRevision
                             post.Add("");
                         }
 
-                        for (int i = yy; i < prev.Count; i++) {
+                        for (int i = nextBlockLine; i < prev.Count; i++) {
                             post.Add(prev[i]);
                         }
 
