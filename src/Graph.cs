@@ -42,7 +42,7 @@ namespace FluxRevision
         private int incrX;
         private int incrY;
         private int graphWidth;
-        private int grapgHeight;
+        private int graphHeight;
 
         //colori di stampa
         private Pen pointPen;
@@ -633,7 +633,7 @@ namespace FluxRevision
 
             //determinazione delle dimensioni del grafico
             graphWidth = x1 - x0;
-            grapgHeight = y0 - y1;
+            graphHeight = y0 - y1;
             
             //dati e tracciato
             double primoTempo = arrayPunti[0].time;
@@ -662,7 +662,6 @@ namespace FluxRevision
                 double dd = TrovaScalino(d / 10, 0);
                 double roundMin = RoundDown(min, dd);
                 double roundMax = RoundUp(max, dd);
-                double diff = Math.Abs(roundMax - roundMin);
                     min = roundMin;
                     max = roundMax;
 
@@ -915,10 +914,6 @@ namespace FluxRevision
         /// </summary>
         private Bitmap drawGrid(Bitmap bmp)
         {
-            //rapporti Asse/pixel
-            double xRatio = (maxT - minT) / (numCol);
-            double yRatio = (maxV - minV) / (numRow);
-
             //disegno assi
             Graphics g = Graphics.FromImage(bmp);
             Font font = new Font(carattereGrafico, dimCarattereGrafico);
@@ -941,13 +936,13 @@ namespace FluxRevision
 
             //disegno del grafico dell'asse Y
             int yy = y1;
-            string[] Result = getLabels();
+            string[] labels = getLabels();
             
             for (int i = 0; i < numRow + 1; i++)
             {
                 g.DrawLine(axisPen, new PointF(x0, yy), new PointF(x1, yy));
-                SizeF sf = g.MeasureString(Result[i], font);
-                g.DrawString(Result[i], font, solidBrush, new PointF((x0 - sf.Width) / 2, yy - sf.Height / 2));
+                SizeF sf = g.MeasureString(labels[i], font);
+                g.DrawString(labels[i], font, solidBrush, new PointF((x0 - sf.Width) / 2, yy - sf.Height / 2));
                 yy = yy + incrY;
             }
 
@@ -963,20 +958,20 @@ namespace FluxRevision
         {
             bool trovato = false;
             
-            double increment = (maxV - minV) / (10.0);
-            string[] results = new string[11];
+            double increment = (maxV - minV) / numRow;
+            string[] results = new string[numRow + 1];
             string stringFormat="0.0";
             // With a zero span, only the bottom label is filled.
             if (increment == 0)
             {
-                results[10] = String.Format("{0:" + stringFormat + "}", minV);
+                results[numRow] = String.Format("{0:" + stringFormat + "}", minV);
                 return results;
             }
             while (!trovato)
             {
-                for (int i = 0; i < 11; i++)
+                for (int i = 0; i < numRow + 1; i++)
                 {
-                    results[i] = String.Format("{0:" + stringFormat + "}", (minV + increment * (10 - i)));
+                    results[i] = String.Format("{0:" + stringFormat + "}", (minV + increment * (numRow - i)));
                 }
 
                 //qui verifico che non ci siano stringhe uguali, in quel caso modifico il formato o esco
@@ -984,7 +979,7 @@ namespace FluxRevision
                     return results;
                 
                 bool uguali = false;
-                for (int i = 1; i < 11; i++)
+                for (int i = 1; i < numRow + 1; i++)
                 {
                     if (results[i] == results[i - 1])
                     {
@@ -1110,14 +1105,10 @@ namespace FluxRevision
         {
             Graphics g = Graphics.FromImage(bmp);
             Point p1 = convertFromCartesianCoordinatesToScreen(new PointF(0, (float)flux.offset));
-            float min = (float)(s.slope * maxT + flux.offset);
-            Point p2 = convertFromCartesianCoordinatesToScreen(new PointF((float)maxT, min));
+            float valueAtMaxT = (float)(s.slope * maxT + flux.offset);
+            Point p2 = convertFromCartesianCoordinatesToScreen(new PointF((float)maxT, valueAtMaxT));
 
-            Point po = convertFromCartesianCoordinatesToScreen(new PointF(0, 0));
-            Point pMax = convertFromCartesianCoordinatesToScreen(new PointF((float)maxT, 0));
-            Point pov = convertFromCartesianCoordinatesToScreen(new PointF(0,(float)maxV));
-            
-            g.Clip = new Region(new Rectangle(x0, y1, graphWidth, grapgHeight));
+            g.Clip = new Region(new Rectangle(x0, y1, graphWidth, graphHeight));
 
             g.DrawLine(regressionPen, p1, p2);
             return bmp;
@@ -1137,17 +1128,17 @@ namespace FluxRevision
             if (saveDialog.ShowDialog() == DialogResult.OK)
             {
                 string fileName = saveDialog.FileName;
-                System.IO.StreamWriter streamClosed = System.IO.File.CreateText(fileName);
+                System.IO.StreamWriter writer = System.IO.File.CreateText(fileName);
                 
-                streamClosed.WriteLine("sec" + "\t" + s.name.ToUpper().ToUpper().Replace("FLUX", "").Trim() + " " + unit);
+                writer.WriteLine("sec" + "\t" + s.name.ToUpper().Replace("FLUX", "").Trim() + " " + unit);
 
                 foreach (FM_Sample sample in arrayPunti)
                 {
                     // Values keep at most four decimals.
                     string line = sample.time + "\t" + String.Format("{0:0.####}", sample.value);
-                    streamClosed.WriteLine(line);
+                    writer.WriteLine(line);
                 }
-                streamClosed.Close();
+                writer.Close();
             }
         }
 
@@ -1173,23 +1164,23 @@ namespace FluxRevision
             List<TreeNode> nodi = new List<TreeNode>();
             
             //nodo info misura
-            TreeNode park = new TreeNode("Site: " + m.site);
-            park.Nodes.Add("File: " + Path.GetFileName(m.path));
-            park.Nodes.Add("Point: " + m.point);
-            park.Nodes.Add("Date: " + m.date.ToString());
+            TreeNode siteNode = new TreeNode("Site: " + m.site);
+            siteNode.Nodes.Add("File: " + Path.GetFileName(m.path));
+            siteNode.Nodes.Add("Point: " + m.point);
+            siteNode.Nodes.Add("Date: " + m.date.ToString());
             // INVALID_VALUE marks an absent reading, which is shown as "n.a.".
-            if (m.pressure == FM_Measure.INVALID_VALUE) park.Nodes.Add("Barometric Pressure: n.a.");
-            else park.Nodes.Add("Barometric Pressure: " + m.pressure.ToString("0.#") + " mBar");
-            if (m.temperature == FM_Measure.INVALID_VALUE) park.Nodes.Add("Air Temperature: n.a.");
-            else park.Nodes.Add("Air Temperature: " + m.temperature.ToString("0.#") + " °C");
-            if (m.air_rh == FM_Measure.INVALID_VALUE) park.Nodes.Add("Air RH: n.a.");
-            else park.Nodes.Add("Air RH: " + m.air_rh.ToString("0.#") + " %");
-            if (m.soilt == FM_Measure.INVALID_VALUE) park.Nodes.Add("Soil Temperature: n.a.");
-            else park.Nodes.Add("Soil Temperature: " + m.soilt.ToString("0.#") + " °C");
-            if(m.soilrh==FM_Measure.INVALID_VALUE)park.Nodes.Add("Soil RH: n.a.");
-            else park.Nodes.Add("Soil RH: " + m.soilrh.ToString("0.#") + " %");
-            park.Nodes.Add("AC Type: " + m.accumulationChamber.ToString());
-            park.Nodes.Add("Note: " + m.note);
+            if (m.pressure == FM_Measure.INVALID_VALUE) siteNode.Nodes.Add("Barometric Pressure: n.a.");
+            else siteNode.Nodes.Add("Barometric Pressure: " + m.pressure.ToString("0.#") + " mBar");
+            if (m.temperature == FM_Measure.INVALID_VALUE) siteNode.Nodes.Add("Air Temperature: n.a.");
+            else siteNode.Nodes.Add("Air Temperature: " + m.temperature.ToString("0.#") + " °C");
+            if (m.air_rh == FM_Measure.INVALID_VALUE) siteNode.Nodes.Add("Air RH: n.a.");
+            else siteNode.Nodes.Add("Air RH: " + m.air_rh.ToString("0.#") + " %");
+            if (m.soilt == FM_Measure.INVALID_VALUE) siteNode.Nodes.Add("Soil Temperature: n.a.");
+            else siteNode.Nodes.Add("Soil Temperature: " + m.soilt.ToString("0.#") + " °C");
+            if(m.soilrh==FM_Measure.INVALID_VALUE)siteNode.Nodes.Add("Soil RH: n.a.");
+            else siteNode.Nodes.Add("Soil RH: " + m.soilrh.ToString("0.#") + " %");
+            siteNode.Nodes.Add("AC Type: " + m.accumulationChamber.ToString());
+            siteNode.Nodes.Add("Note: " + m.note);
 
             
             if (m.latitude != FM_Measure.INVALID_VALUE)
@@ -1203,22 +1194,22 @@ namespace FluxRevision
                 pos_node.Nodes.Add("Longitude: " + Math.Abs(m.longitude) + tempstr);
                 pos_node.Nodes.Add("Elevation: " + m.elevation + " m");
                 pos_node.Expand();
-                park.Nodes.Add(pos_node);
+                siteNode.Nodes.Add(pos_node);
             }
 
-            nodi.Add(park);
+            nodi.Add(siteNode);
             
 
             //nodo info traccia
-            TreeNode mjTrack = new TreeNode("Track");
-            mjTrack.Nodes.Add("Type: " + s.name);
-            mjTrack.Nodes.Add("Full Scale: " + s.fs + " " + s.unit);
-            mjTrack.Nodes.Add("Length: " + m.recordLength.ToString("0.00") + " sec");
-            mjTrack.Nodes.Add("ACK: " + m.ack.ToString("0.000"));
-            mjTrack.Nodes.Add("ll", "Left Limit: " + s.leftLimit.ToString("0.00")+" s");
-            mjTrack.Nodes.Add("rl", "Right Limit: " + s.rightLimit.ToString("0.00") + " s");
+            TreeNode trackNode = new TreeNode("Track");
+            trackNode.Nodes.Add("Type: " + s.name);
+            trackNode.Nodes.Add("Full Scale: " + s.fs + " " + s.unit);
+            trackNode.Nodes.Add("Length: " + m.recordLength.ToString("0.00") + " sec");
+            trackNode.Nodes.Add("ACK: " + m.ack.ToString("0.000"));
+            trackNode.Nodes.Add("ll", "Left Limit: " + s.leftLimit.ToString("0.00")+" s");
+            trackNode.Nodes.Add("rl", "Right Limit: " + s.rightLimit.ToString("0.00") + " s");
             
-            nodi.Add(mjTrack);
+            nodi.Add(trackNode);
             
 
             return nodi.ToArray();
@@ -1238,16 +1229,16 @@ namespace FluxRevision
             }
 
             average = sum / fluxCurve.arrayPunti.Length;
-            double _2 = sum * sum;
-            double _1 = (_2 / fluxCurve.arrayPunti.Length);
-            double _3 = sq - _1;
-            double _4 = (_3 / (fluxCurve.arrayPunti.Length - 1));
-            if (_4 <= 0)
+            double avg_sqr = sum * sum;
+            double avg_sqr_divn = (avg_sqr / fluxCurve.arrayPunti.Length);
+            double sum_sqr_minus_sqr_of_means = sq - avg_sqr_divn;
+            double var = (sum_sqr_minus_sqr_of_means / (fluxCurve.arrayPunti.Length - 1));
+            if (var <= 0)
             {
                 deviation = 0;
             }
             else
-                deviation = Math.Sqrt(_4);
+                deviation = Math.Sqrt(var);
         }
 
         /// <summary>
@@ -1255,10 +1246,10 @@ namespace FluxRevision
         /// </summary>
         private void updateTree()
         {
-            TreeNode mjTrack = tree.Nodes.Find("ll", true)[0];
-            mjTrack.Text = "Left Limit: " + s.leftLimit.ToString("0.00") + " s";
-            TreeNode mjrTrack = tree.Nodes.Find("rl", true)[0];
-            mjrTrack.Text = "Right Limit: " + s.rightLimit.ToString("0.00") + " s";
+            TreeNode leftLimitNode = tree.Nodes.Find("ll", true)[0];
+            leftLimitNode.Text = "Left Limit: " + s.leftLimit.ToString("0.00") + " s";
+            TreeNode rightLimitNode = tree.Nodes.Find("rl", true)[0];
+            rightLimitNode.Text = "Right Limit: " + s.rightLimit.ToString("0.00") + " s";
 
         }
 
