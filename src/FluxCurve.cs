@@ -1,5 +1,4 @@
 using System;
-using FluxRevision;
 
 namespace FluxRevision
 {
@@ -109,11 +108,11 @@ namespace FluxRevision
 			}                
             // With no samples in the window, n is 0 and average and stddev come out NaN. The n < 3
             // guard further down does not cover these two fields.
-            result.average = sumAbsorbance / (double)n;
+            result.average = sumAbsorbance / n;
             double avg_sqr = sumAbsorbance * sumAbsorbance;
-            double avg_sqr_divn = avg_sqr / (double)n;
+            double avg_sqr_divn = avg_sqr / n;
             double sum_sqr_minus_sqr_of_means = sumAbsorbance2 - avg_sqr_divn;
-            double var = sum_sqr_minus_sqr_of_means / ((double)n - 1);
+            double var = sum_sqr_minus_sqr_of_means / (n - 1);
             if (var <= 0)
             {
                 result.stddev = 0;
@@ -138,11 +137,11 @@ namespace FluxRevision
 				return result;
 			}
 
-			double times = sumTime / (double)n;
-			double absorbances = sumAbsorbance / (double)n;
+			double times = sumTime / n;
+			double absorbances = sumAbsorbance / n;
 
-			double sumTimeSqare = (Math.Pow(sumTime,2))/(double)n;
-			double sumAbsorbanceSquare = (Math.Pow(sumAbsorbance,2))/(double)n;
+			double sumTimeSqare = (Math.Pow(sumTime,2))/n;
+			double sumAbsorbanceSquare = (Math.Pow(sumAbsorbance,2))/n;
 
 			double devST = sumAbsorbanceTime - times * sumAbsorbance;
 			double devSM2 = sumTime2 - sumTimeSqare;
@@ -190,7 +189,7 @@ namespace FluxRevision
 
 			double sumOfSquaredResiduals = 0;
 			double sumTime2b = 0;
-			double mediaTime = sumTime / (double)n;
+			double mediaTime = sumTime / n;
 			for(int i = 0; i < array.Length ; i++)
 			{
                 double time = array[i].time;
@@ -248,11 +247,11 @@ namespace FluxRevision
 			int step = arrayPunti.Length/maxNumberRegressionPoint;
 			if (step==0) step = 1;
 			int extremaSinistra =  numeroPuntiInizialiScartati;
-			int extremaDrittura = arrayPunti.Length-numeroPuntiFinaliScartati-1;
+			int extremaDestra = arrayPunti.Length-numeroPuntiFinaliScartati-1;
 			
 			while(true)
 			{
-				if(extremaSinistra + n > extremaDrittura) 
+				if(extremaSinistra + n > extremaDestra) 
 				{
 					break;
 				}
@@ -351,8 +350,7 @@ namespace FluxRevision
             }
 			// Factor = 86400 * P / (83145.1 * (T + 273.15)) * (V / 1e6) / A. For type A at 1013
 			// mBar and 20 °C: 86400*1013/(83145.1*293.15) ≈ 3.59, times 0.002926 / 0.0308 ≈ 0.341.
-			double ack = (86400 * pressure)/(83145.100 * (temperature + 273.15)) * (ackVolume/1000000) / ackArea  ;
-			return ack;
+			return (86400 * pressure)/(83145.100 * (temperature + 273.15)) * (ackVolume/1000000) / ackArea  ;
 		}
 
 		public void CalculateBestRegression(COMPUTE_MODE regressionMode)
