@@ -99,8 +99,8 @@ namespace FluxRevision
             X = 0;
             Y = 0;
             //X, Y são passadas por referência
-            double LAT = (double)X;
-            double LON = (double)Y;
+            double LAT = X;
+            double LON = Y;
             if (!TO_UTM(out LAT, out LON, FLAT, FLON, CONV, IZ, IDIR, ISPHER))
             {
                 return false;
@@ -198,12 +198,12 @@ namespace FluxRevision
                 // HARC becomes the zone's central meridian in west-positive arc-seconds. Zone 23
                 // gives (7*6+3)*3600 = 162000, which is 45 W.
                 ZEROA = 30 - System.Math.Abs(IZN);
-                HARC = (double)(ZEROA * 6 + 3) * 3600;
+                HARC = (ZEROA * 6 + 3) * 3600;
             }
             else if (System.Math.Abs(IZN) > 30)
             {
                 ZEROA = System.Math.Abs(IZN) - 30;
-                HARC = (double)(ZEROA * 6 - 3) * (-3600);
+                HARC = (ZEROA * 6 - 3) * (-3600);
             }
             // A southern latitude makes the zone negative, and a negative zone forces the latitude
             // south.

@@ -158,7 +158,7 @@ namespace FluxRevision {
                         String v = s.Trim().Replace("<version>", "").Replace("</version>", "");
                         NumberFormatInfo provider = new NumberFormatInfo();
                         provider.NumberDecimalSeparator = ".";
-                        version = (double)double.Parse(v, provider);
+                        version = double.Parse(v, provider);
                     }
                     else if (s.Contains("<path>")) {
                         path = s.Trim().Replace("<path>", "").Replace("</path>", "");

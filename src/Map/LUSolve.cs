@@ -30,8 +30,6 @@ namespace FluxRevision.Map
                 for ( int k = 0; k < m; k++ )
                 {
                     int min = k <= i ? k : i;
-                    double ak = a[k, 0];
-                    double ai = a[0, i];
                     double sum = 0;
 
                     int ii = 0;
@@ -109,11 +107,11 @@ namespace FluxRevision.Map
             {
                 if ( piv[i] != i )
                 {
-                    double teca = b[i, 0];
-                    double teca2 = b[(int)piv[i], 0];
+                    double tmp = b[i, 0];
+                    double tmp2 = b[piv[i], 0];
 
-                    b[(int)piv[i], 0] = teca;
-                    b[i, 0] = teca2;
+                    b[piv[i], 0] = tmp;
+                    b[i, 0] = tmp2;
 
                     for ( int j = i; j < m; j++ )
                     {

@@ -191,7 +191,6 @@ namespace FluxRevision.Map
 
             Bitmap img = BitmapUtils.CreateBitmap(matrix, min, max);
 
-            bool y_points = SHOW_MEASURE_POINTS;
             for (int i = 0; i < controlPoints.Count; i++)
             {
                 BitmapUtils.AddPointToBitmap(((Misurazione)controlPoints[i]).x, ((Misurazione)controlPoints[i]).y, img, minX, maxX, minY, maxY);
@@ -200,7 +199,6 @@ namespace FluxRevision.Map
             // Flipping vertically puts larger y at the top, matching map orientation.
             img.RotateFlip(RotateFlipType.Rotate180FlipX);
 
-            bool y_legend = SHOW_LEGEND;
             img = BitmapUtils.AddLegendAndMargins(img, minX, maxX, minY, maxY, min, max);
 
             SplineForm form = new SplineForm();
