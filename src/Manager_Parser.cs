@@ -160,8 +160,8 @@ namespace FluxRevision
                         for (int i = 0; i < measure.sensors.Length; i++)
                         {
 
-                            FM_Sample[] temf = sample_temp[i].ToArray();
-                            measure.sensors[i].samples = temf;
+                            FM_Sample[] samples = sample_temp[i].ToArray();
+                            measure.sensors[i].samples = samples;
 
                             // When leonardo is set, each interior sample is replaced by the median
                             // of itself and its two neighbours. Each window is taken from the raw
@@ -169,18 +169,18 @@ namespace FluxRevision
                             // samples stay as they were, and only series longer than 3 are smoothed.
                             if (leonardo)
                             {
-                                if (temf.Length > 3)
+                                if (samples.Length > 3)
                                 {
-                                    double previous = temf[0].value;
-                                    for (int j = 2; j < temf.Length; j++)
+                                    double previous = samples[0].value;
+                                    for (int j = 2; j < samples.Length; j++)
                                     {
                                         double[] arr = new double[3]
                                         {
                                             previous,
-                                            temf[j - 1].value,
-                                            temf[j].value
+                                            samples[j - 1].value,
+                                            samples[j].value
                                         };
-                                        previous = temf[j - 1].value;
+                                        previous = samples[j - 1].value;
                                         measure.sensors[i].samples[j - 1].value = FluxManagerParser.CalcMediana(arr);
                                     }
                                 }
@@ -209,14 +209,10 @@ namespace FluxRevision
                 if (measure.numSamples < 3) //sicuramente un file corrotto
                     return null;
 
-                List<FM_Sensor> finalsensors = new List<FM_Sensor>();
-
                 for (int i = 0; i < measure.sensors.Length; i++)
                 {
                     measure.sensors[i].CalcMediaMedianaMinimoMassimo();
                 }
-                finalsensors.AddRange(measure.sensors);
-                measure.sensors = finalsensors.ToArray();
 
                 for (int i = 0; i < measure.sensors.Length; i++)
                 {
@@ -772,9 +768,7 @@ namespace FluxRevision
                 {
                     str = str.Substring("SAMPLES=".Length + 1);
                     str.Trim();
-                    int num_samples = 0;
-                    num_samples = int.Parse(str);
-                    sensor.samples = new FM_Sample[num_samples];
+                    sensor.samples = new FM_Sample[int.Parse(str)];
                 }
                 else if (str.StartsWith("FULL_SCALE="))
                 {
@@ -1150,10 +1144,8 @@ namespace FluxRevision
             // uses h and h - 1.
             int h = count / 2;
 
-            double median = count % 2 != 0 ?
-                (double)sorted[h] : ((double)sorted[h] + (double)sorted[h - 1]) / 2;
-
-            return median;
+            return count % 2 != 0 ?
+                sorted[h] : (sorted[h] + sorted[h - 1]) / 2;
         }
 
         private static int count;
