@@ -171,14 +171,14 @@ namespace FluxRevision.Map
         }
         /*-In un diagramma varianza/distanza, il "sill" e' il valore della distanza
 	raggiunto il quale la varianza non presenta piu' incremento con l'aumentare della
-	distanza, di conseguenza: point in cui 'e' come se variabili si trovassero a una
+	distanza, di conseguenza: punto in cui 'e' come se variabili si trovassero a una
 	distanza superiore al raggio di correlazione e siano quindi spazialmente
-	indipendenti tra di loro, point in cui il sill 'e' uguale alla varianza sperimentale
+	indipendenti tra di loro, punto in cui il sill 'e' uguale alla varianza sperimentale
 
   -Il "range" (o range di influenza) e' la distanza raggiunta la quale la varianza
 	non presenta piu aumento di pendenza con l'aumentare della distanza, di conseguenza:
-	point in cui le variabili non sono piu spazialmente dipendenti e point in cui il range
-	and' uguale alla distanza di autocorrelazione */
+	punto in cui le variabili non sono piu spazialmente dipendenti e punto in cui il range
+	e' uguale alla distanza di autocorrelazione */
         public static void variogramParam(ref double a, ref double nugget, ref double sill_nugget, Vec[] controlPoints, double distanceRange)
         {
             List<Semivarianza> semivarianze = new List<Semivarianza>();
