@@ -186,7 +186,7 @@ namespace FluxRevision
 
         public void ArrangeWindows()
         {
-            int graphLeft = 0;
+            int graphWidth = 0;
             int graphHeight = 0;
 
             if (listDlg == null)
@@ -198,7 +198,7 @@ namespace FluxRevision
             // right.
             listDlg.Height = this.ClientRectangle.Height - SystemInformation.FrameBorderSize.Height;
 
-            graphLeft = this.ClientRectangle.Right - listDlg.Right - SystemInformation.FrameBorderSize.Width;
+            graphWidth = this.ClientRectangle.Right - listDlg.Right - SystemInformation.FrameBorderSize.Width;
             graphHeight = this.ClientRectangle.Height - SystemInformation.FrameBorderSize.Height;
 
             //remove graphs without text
@@ -224,19 +224,19 @@ namespace FluxRevision
                         graphheight = graphHeight / 2;
                     fcg.Top = i * graphheight;
                     fcg.Left = listDlg.Right;
-                    fcg.Width = graphLeft;
+                    fcg.Width = graphWidth;
                     fcg.Height = graphheight;
                 }
                 else if (num_of_graphs < 9)
                 {
                     //5-8 graphs
-                    int graphwidth = num_of_graphs / 2;
-                    if (num_of_graphs / 2d >= graphwidth + 0.5)
-                        graphwidth++;
-                    int graphheight = graphHeight / graphwidth;
+                    int graphRows = num_of_graphs / 2;
+                    if (num_of_graphs / 2d >= graphRows + 0.5)
+                        graphRows++;
+                    int graphheight = graphHeight / graphRows;
                     fcg.Top = graphheight * (i / 2);
-                    fcg.Left = listDlg.Right + graphLeft / 2 * (i % 2);
-                    fcg.Width = graphLeft / 2;
+                    fcg.Left = listDlg.Right + graphWidth / 2 * (i % 2);
+                    fcg.Width = graphWidth / 2;
                     fcg.Height = graphheight;
                 }
                 else
@@ -244,7 +244,7 @@ namespace FluxRevision
                     //more than 8 graphs
                     fcg.Top = 0;
                     fcg.Left = listDlg.Right;
-                    fcg.Width = graphLeft;
+                    fcg.Width = graphWidth;
                     fcg.Height = graphHeight / 2;
                 }
             }
