@@ -6,9 +6,6 @@ namespace FluxRevision.Map
 {
     public class Spline
     {
-        const bool SHOW_MEASURE_POINTS = true;
-        const bool SHOW_LEGEND = true;
-
         public class Misurazione
         {
             public Misurazione()
